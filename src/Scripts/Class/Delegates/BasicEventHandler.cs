@@ -1,0 +1,1 @@
+public delegate void BasicEventHandler (string _nameEvent, params object[] _list) ;

@@ -1,0 +1,1 @@
+public delegate void FinishedThrowEventHandler (Enemy obj, bool _fallen) ;

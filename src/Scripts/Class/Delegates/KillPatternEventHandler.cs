@@ -1,0 +1,1 @@
+public delegate void KillPatternsEventHandler (Pattern pattern) ;
