@@ -173,43 +173,43 @@ public class Dialog : StateManager
 	}
 	private void OnBasicEvent(string _nameEvent, params object[] _list)
 	{
-		if(_nameEvent == BasicController.EVENT_MOVE_CAMERA)
+		if(_nameEvent == WorldEngine.EVENT_MOVE_CAMERA)
 		{
 			if(m_action == ACTION_MOVE_HORIZONTAL_TUTORIAL)
 			{
 				IncreaseDialog();
-				BasicController.Instance.DispatchBasicEvent(BasicController.EVENT_ALLOW_INTERACTION, false);
+				BasicController.Instance.DispatchBasicEvent(WorldEngine.EVENT_ALLOW_INTERACTION, false);
 			}
 		}	
-		if(_nameEvent == BasicController.EVENT_THROW_BALL)
+		if(_nameEvent == WorldEngine.EVENT_THROW_BALL)
 		{
 			m_renderAction = false;
 			m_renderDialog = false;
 		}
-		if(_nameEvent == BasicController.EVENT_ACTION_BALL)
+		if(_nameEvent == WorldEngine.EVENT_ACTION_BALL)
 		{
 			m_renderAction = false;
 			m_renderDialog = false;
 			/*Le hago que no siga al enemigo*/
 			WorldEngine.Instance.TargetBall = null; 
 		}
-		if(_nameEvent == BasicController.EVENT_CAMERA_PLAYER)
+		if(_nameEvent == CCamera.EVENT_CAMERA_PLAYER)
 		{
 			if(m_action == ACTION_THROW_VERTICAL_TUTORIAL)
 			{
 				m_renderDialog = true;
 				IncreaseDialog();
-				BasicController.Instance.DispatchBasicEvent(BasicController.EVENT_ALLOW_INTERACTION, false);
+				BasicController.Instance.DispatchBasicEvent(WorldEngine.EVENT_ALLOW_INTERACTION, false);
 			}
 			if(m_action == ACTION_ACTIVATE_BALL_POWER)
 			{
 				m_renderDialog = true;
 				IncreaseDialog();
 				WorldEngine.Instance.MyGameBoard.StopBoard(false);
-				BasicController.Instance.DispatchBasicEvent(BasicController.EVENT_ALLOW_INTERACTION, false);
+				BasicController.Instance.DispatchBasicEvent(WorldEngine.EVENT_ALLOW_INTERACTION, false);
 			}
 		}
-		if(_nameEvent == BasicController.EVENT_FACING_TARGET)
+		if(_nameEvent == Player.EVENT_FACING_TARGET)
 		{
 			if(m_action == ACTION_FOCUS_IN_SURVIVOR)
 			{
@@ -222,7 +222,7 @@ public class Dialog : StateManager
 				m_action = null;
 			}
 		}
-		if(_nameEvent == BasicController.EVENT_TRIGGER_PAUSE_FOR_MICHAEL && m_action == ACTION_START_BOARD)
+		if(_nameEvent == Pattern.EVENT_TRIGGER_PAUSE_FOR_MICHAEL && m_action == ACTION_START_BOARD)
 		{
 			m_action = null;
 			WorldEngine.Instance.MyGameBoard.StopBoard(true);
@@ -514,7 +514,7 @@ public class Dialog : StateManager
 			if(distance < 2)
 			{
 				WorldEngine.Instance.Freeze();
-				BasicController.Instance.DispatchBasicEvent(BasicController.EVENT_ALLOW_INTERACTION, true);
+				BasicController.Instance.DispatchBasicEvent(WorldEngine.EVENT_ALLOW_INTERACTION, true);
 				IncreaseDialog();
 				m_renderDialog = true;
 			}
@@ -618,12 +618,12 @@ public class Dialog : StateManager
 					{
 						case ACTION_MOVE_HORIZONTAL_TUTORIAL:
 						{
-							BasicController.Instance.DispatchBasicEvent(BasicController.EVENT_ALLOW_INTERACTION, true);
+							BasicController.Instance.DispatchBasicEvent(WorldEngine.EVENT_ALLOW_INTERACTION, true);
 							break;
 						}
 						case ACTION_THROW_VERTICAL_TUTORIAL:
 						{
-							BasicController.Instance.DispatchBasicEvent(BasicController.EVENT_ALLOW_INTERACTION, true);
+							BasicController.Instance.DispatchBasicEvent(WorldEngine.EVENT_ALLOW_INTERACTION, true);
 							break;
 						}
 						case ACTION_FOCUS_IN_SURVIVOR:
@@ -645,7 +645,7 @@ public class Dialog : StateManager
 						
 						case ACTION_THROW_VERTICAL_TUTORIAL_AND_STOP_COLLISION_ENEMY:
 						{
-							BasicController.Instance.DispatchBasicEvent(BasicController.EVENT_ALLOW_INTERACTION, true);
+							BasicController.Instance.DispatchBasicEvent(WorldEngine.EVENT_ALLOW_INTERACTION, true);
 							break;
 						}	
 						

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public delegate void StartPatternsEventHandler();
-public delegate void KillPatternsEventHandler(Pattern _pattern);
 public class Pattern : StateManager
 {
     public const int STATE_QUIET = 0;

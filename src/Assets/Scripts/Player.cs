@@ -86,7 +86,7 @@ public class Player : Actor, IUnit{
 		
 		if (m_nameObjectCollided == Enemy.NAME_ENEMY){
 			Enemy enemy = other.collider.gameObject.GetComponent<Enemy>();
-			if(enemy.State==Enemy.STATE_WAITING || enemy.State==Enemy.STATE_FREE_REVERSE){
+			if(enemy.State==Enemy.STATE_RUN || enemy.State==Enemy.STATE_RUN_GAMEOVER){
 				enemy.Eat();
 				if(m_state!=STATE_DIE){
 					ChangeState(STATE_DIE);

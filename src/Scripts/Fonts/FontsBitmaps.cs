@@ -41,7 +41,7 @@ public class FontsBitmaps
 		return acumUp;
 	}
 	
-	public static Vector2 TexturedGUILabel(Rect r1, string s, Font f, float scale, int align)
+	public static Vector2 TexturedGUILabel(Rect r1, string s, Font f, float scale, int align = ALIGN_MIDDLE)
 	{
 		return FontsBitmaps.TexturedGUILabelBackground(r1, s, f, scale, align, Color.yellow);
 	}

@@ -6,6 +6,10 @@ public class FrameSprite : StateManager {
 	public const int ALIGN_CENTER = 1;
 	public const int ALIGN_CENTER_BOTTOM = 2;
 	
+	public const int ANIMATION_DESTINATION = 0;
+	public const int ANIMATION_SELECTED_IDLE = 0;
+	public const int ANIMATION_SELECTED_RUN = 1;
+	
 	public Texture2D[] images;
 	public string[] animations;
 	

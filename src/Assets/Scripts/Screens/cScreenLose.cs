@@ -137,7 +137,7 @@ public class cScreenLose : StateManager
 		}
         FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall)/2, rRight.width, rRight.height), "RETRY", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
 
-		if( Global.GameMode == Global.MODE_GAME_SURVIVAL )
+		if( Global.GameMode == Global.GAME_MODE_SURVIVAL )
 		{
 			// Show submit
 			int space = Screen.height - Global.AdvertisingSpace - heightButton;

@@ -67,7 +67,7 @@ public class cScreenPresentation : StateManager
 						int baseY = m_heightTitle;
 						
 						Rect r = new Rect(0, m_yIni, Screen.width, baseY);
-						if(Global.GameMode == Global.MODE_GAME_NORMAL)
+						if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 						{
 							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 - WorldEngine.Instance.HeightText, r.width, r.height), "Level-" + (Global.Level+1), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
 							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 + 5, r.width, r.height), Global.City, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);

@@ -59,7 +59,7 @@ public class cScreenUpgrade : StateManager
     {
 		if(WorldEngine.Instance.DialogEngine != null)return;
         WorldEngine.Instance.PlaySoundFxSelection();
-        if (Global.GameMode == Global.MODE_GAME_NORMAL)
+        if (Global.GameMode == Global.GAME_MODE_3_STRIKES)
         {
             BallManager.Instance.ResetLevelValues();
         }
@@ -70,7 +70,7 @@ public class cScreenUpgrade : StateManager
 		if(WorldEngine.Instance.DialogEngine != null)return;
         WorldEngine.Instance.PlaySoundFxSelection();
 		// only save low modes
-		if (Global.GameMode == Global.MODE_GAME_NORMAL)
+		if (Global.GameMode == Global.GAME_MODE_3_STRIKES)
         {
         	BallManager.Instance.Save();
 		}
@@ -111,7 +111,7 @@ public class cScreenUpgrade : StateManager
 			FontsBitmaps.TexturedGUILabel(new Rect(xDescriptionSlot, slotY + slotHeight / 10, 0, WorldEngine.Instance.HeightTextTiny), BallManager.Instance.GetTitleBall(z), WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, 1);
 			if(GUI.Button(new Rect(rImage.x,rImage.y,rImage.width,rImage.height), string.Empty))
 			{
-				if(!BallManager.Instance.UnlockedBalls[z] && Global.GameMode == Global.MODE_GAME_NORMAL)
+				if(!BallManager.Instance.UnlockedBalls[z] && Global.GameMode == Global.GAME_MODE_3_STRIKES)
 				{
 					if(Global.Experience >= BallManager.Instance.ExperienceBalls[z])
 						UnlockBall(z);
@@ -123,7 +123,7 @@ public class cScreenUpgrade : StateManager
 			}
 			GUI.DrawTexture(rImage,	m_ballsTextures[z]);
 			
-			if(!BallManager.Instance.UnlockedBalls[z] && Global.GameMode == Global.MODE_GAME_NORMAL)
+			if(!BallManager.Instance.UnlockedBalls[z] && Global.GameMode == Global.GAME_MODE_3_STRIKES)
 			{
 				// Draw
 				Global.DrawRect(new Rect(rImage.x,rImage.y,rImage.width + rDescription.width, rImage.height), Color.black, 0.5f);
@@ -189,7 +189,7 @@ public class cScreenUpgrade : StateManager
 		if(GUI.Button(rLeft, string.Empty))
 		{
 			if(WorldEngine.Instance.DialogEngine != null)return;
-			if(Global.GameMode == Global.MODE_GAME_NORMAL)
+			if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 			{
 		    	WorldEngine.Instance.ExitToMenuAndMap();
 			}else{

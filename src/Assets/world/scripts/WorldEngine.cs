@@ -4,15 +4,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using Vectrosity;
 
-// This handler is called when the finger is first pressed down
-public delegate void FingerDownEventHandler( Vector2 position );
-
-// This handler is called every time the finger moves
-public delegate void FingerMoveEventHandler( Vector2 position );
-
-// This handler is called when the finger is lifted up
-public delegate void FingerUpEventHandler( Vector2 position );
-
 
 public class WorldEngine : StateManager
 {
@@ -294,8 +285,8 @@ public class WorldEngine : StateManager
 			{
 				switch( m_ballSelected )
 				{
-					case BallManager.BALL_MODE_3:
-					case BallManager.BALL_MODE_4:
+					case BallManager.BALL_EXPLODE:
+					case BallManager.BALL_THREE:
 						if( BallManager.Instance.TutorialBallExtra() )
 						{
 							// add a sprice as we'll use a ball that player hasn't (so the balls thrown don't subtract
@@ -307,7 +298,7 @@ public class WorldEngine : StateManager
 						}
 						break;
 
-					case BallManager.BALL_MODE_5:
+					case BallManager.BALL_GUIDED:
 						if( BallManager.Instance.TutorialBallGuided() )
 						{
 							StartDialogBallGuided();
@@ -688,7 +679,7 @@ public class WorldEngine : StateManager
 		BasicController.Instance.DispatchBasicEvent( EVENT_PRESS_DOWN );
 		
 		// Press for move the ball up on jump
-		if( m_camera.Mode != CCamera.OVERHEAD )
+		if( m_camera.Mode != CCamera.MODE_PLAYER )
 		{
 			if( MyGameBoard.MyBall != null && MyGameBoard.MyBall.State == Ball.STATE_FLY )
 			{
@@ -710,9 +701,9 @@ public class WorldEngine : StateManager
 		}
 		
 		// Pressed in area throw?
-		if( m_camera.Mode == CCamera.PLAYER )
+		if( m_camera.Mode == CCamera.MODE_BALL )
 		{
-			if( MyGameBoard.MyBall.Type == BallManager.BALL_NORMAL || MyGameBoard.MyBall.Type == BallManager.BALL_EXTRA )
+			if( MyGameBoard.MyBall.Type == BallManager.BALL_NORMAL || MyGameBoard.MyBall.Type == BallManager.BALL_BIG )
 			{
 				if( eventfinger.Position.y > AreaThrow() )
 				{
@@ -726,7 +717,7 @@ public class WorldEngine : StateManager
 			return;
 		
 		// Movement Ball if we are in Player Mode
-		if( m_camera.Mode != CCamera.OVERHEAD )
+		if( m_camera.Mode != CCamera.MODE_PLAYER )
 			return;
 		
 		m_myTargetedEnemies = new List<Enemy>();
@@ -758,7 +749,7 @@ public class WorldEngine : StateManager
 		
 		if( Global.Level == Global.LEVEL_TUTORIAL && m_state == STATE_RUN ) // only appears on tutorial level
 		{
-			if( m_camera.Mode != CCamera.OVERHEAD )
+			if( m_camera.Mode != CCamera.MODE_PLAYER )
 				return;
 			
 			Vector2 myP = new Vector2( Input.mousePosition.x, Screen.height - Input.mousePosition.y );
@@ -807,7 +798,7 @@ public class WorldEngine : StateManager
 			return;
 		
 		// Movement Ball if we are in Player Mode
-		if( m_camera.Mode != CCamera.OVERHEAD )
+		if( m_camera.Mode != CCamera.MODE_PLAYER )
 			return;
 			
 		switch( m_state )
@@ -851,7 +842,7 @@ public class WorldEngine : StateManager
 							}
 
 							// if added feature to target enemy..
-							if(m_ballSelected == BallManager.BALL_MODE_LOCATOR )
+							if(m_ballSelected == BallManager.BALL_GUIDED )
 							{
 								SelectTargetEnemy( _hit.point.x, _hit.point.z );
 							}
@@ -1067,20 +1058,20 @@ public class WorldEngine : StateManager
     
     public void ExitToMenuAndShowScores()
     {
-    	Global.AskToGoToMenuState = Global.STATE_MENU_SCORES;
+    	Global.AskToGoToMenuState = MenusScript.STATE_MENU_HIGHSCORES;
     	ChangeState( STATE_LOAD_MENU );
     }
     
     public void ExitToMenuAndMap()
     {
-    	Global.AskToGoToMenuState = Global.STATE_MENU_X;
+    	Global.AskToGoToMenuState = MenusScript.STATE_MENU_PLAY;
     	ChangeState( STATE_LOAD_MENU );
     }
     
     public void ExitToGameModeSelection()
     {
 		BallManager.Instance.ResetLevelValues();
-    	Global.AskToGoToMenuState = Global.STATE_GAME_MODE_SELECTION_MENU;
+    	Global.AskToGoToMenuState = MenusScript.STATE_MENU_GAME_MODE;
     	ChangeState( STATE_LOAD_MENU );
     }
     
@@ -1111,7 +1102,7 @@ public class WorldEngine : StateManager
 		}
 		else
 		{
-    		Global.AskToGoToMenuState = Global.STATE_MENU_FINAL;
+    		Global.AskToGoToMenuState = MenusScript.STATE_MAIN_CREDITS;
 	    	ExitToMenu();
 		}
     }
@@ -1150,7 +1141,7 @@ public class WorldEngine : StateManager
 		int posW = ( Screen.width - statrW ) / 2;
 		int posH = Screen.height / 4;
 		
-		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH + ( fsizeText - HeightText ) / 2, statrW, fsizeText ), "LOADING...", Font1, SizeText, ( (int)FontsBitmaps.textalign.ALIGN_LEFT ) );
+		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH + ( fsizeText - HeightText ) / 2, statrW, fsizeText ), "LOADING...", Font1, SizeText, ( (int)FontsBitmaps.ALIGN_LEFT ) );
 	}
 
     ////////////////////////////////////////////////////////////////////////////////////////////////
@@ -1163,7 +1154,7 @@ public class WorldEngine : StateManager
 		int posW = ( Screen.width - statrW ) / 2;
 		int posH = (int)( ( Screen.height - ( 2 * m_heightBigText ) ) / 2 );
 		
-		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH, statrW, m_heightBigText ), "LEVEL " + ( Global.Level + 1 ), Font1, m_sizeBigText, ( (int)FontsBitmaps.textalign.ALIGN_LEFT ) );
+		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH, statrW, m_heightBigText ), "LEVEL " + ( Global.Level + 1 ), Font1, m_sizeBigText, ( (int)FontsBitmaps.ALIGN_LEFT ) );
 	}
 
     ////////////////////////////////////////////////////////////////////////////////////////////////
@@ -1224,7 +1215,7 @@ public class WorldEngine : StateManager
     				ChangeState( STATE_PRESENTATION );
 				}
 				
-				FontsBitmaps.TexturedGUILabel( new Rect( BRect.x, BRect.y + ( BRect.height - WorldEngine.Instance.HeightTextSmall ) / 2, BRect.width, BRect.height ), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, ( (int) FontsBitmaps.textalign.ALIGN_LEFT ) );
+				FontsBitmaps.TexturedGUILabel( new Rect( BRect.x, BRect.y + ( BRect.height - WorldEngine.Instance.HeightTextSmall ) / 2, BRect.width, BRect.height ), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, ( (int) FontsBitmaps.ALIGN_LEFT ) );
 				
 				break;
 				
@@ -1238,13 +1229,13 @@ public class WorldEngine : StateManager
 				ShowBanner();
 				
 				// Flechas para indicar que el dialogo se puede finalizar
-				if( m_camera.Mode != CCamera.OVERHEAD )
+				if( m_camera.Mode != CCamera.MODE_PLAYER )
 				{
 					if( MyGameBoard.MyBall != null && MyGameBoard.MyBall.State == Ball.STATE_FLY )
 					{
-						if( MyGameBoard.MyBall.Type == BallManager.BALL_MODE_3 || 
-							MyGameBoard.MyBall.Type == BallManager.BALL_MODE_4 || 
-							MyGameBoard.MyBall.Type == BallManager.BALL_MODE_6 )
+						if( MyGameBoard.MyBall.Type == BallManager.BALL_EXPLODE || 
+							MyGameBoard.MyBall.Type == BallManager.BALL_THREE || 
+							MyGameBoard.MyBall.Type == BallManager.BALL_NUCLEAR )
 						{
 							if( m_linterface.MyDialog != null )
 								return;	
@@ -1270,14 +1261,14 @@ public class WorldEngine : StateManager
 				}
 				else
 				{
-					if( BallSelected == BallManager.BALL_MODE_LOCATOR && m_activeThrow == true )
+					if( BallSelected == BallManager.BALL_GUIDED && m_activeThrow == true )
 					{
 						int fsize = (int)( Screen.height / 6.5f );
 							
 						int posW = Screen.width - fsize;
 						int posH = Global.AdvertisingSpace + ( ( 2 * Screen.height ) / 3 ) - ( fsize / 2 );
 						
-						FontsBitmaps.TexturedGUITextArea( new Rect( posW, posH, fsize, fsize ), "SELECT " + ( 10 - m_myTargetedEnemies.Count ) + " TARGETS", Font1, SizeTextTiny, ( (int)FontsBitmaps.textalign.ALIGN_CENTER ), Color.yellow );
+						FontsBitmaps.TexturedGUITextArea( new Rect( posW, posH, fsize, fsize ), "SELECT " + ( 10 - m_myTargetedEnemies.Count ) + " TARGETS", Font1, SizeTextTiny, ( (int)FontsBitmaps.ALIGN_MIDDLE ), Color.yellow );
 					}
 				}
 				
@@ -1344,7 +1335,7 @@ public class WorldEngine : StateManager
 					GameObject dialogEngine = (GameObject)( Instantiate( Instance.dialog ) );
 					m_dialogEngine = dialogEngine.GetComponent("Dialog") as Dialog;
 					int alto = Screen.height / 6;
-					m_dialogEngine.Init( Dialog.TUTORIAL_SHOP, Global.Level, Screen.width, alto );
+					m_dialogEngine.Init( Dialog.DIALOG_SHOP, Global.Level, Screen.width, alto );
 					
 					if( m_dialogEngine.Data == null )
 					{
@@ -1361,7 +1352,7 @@ public class WorldEngine : StateManager
 			m_dialogEngine = dialogEngine.GetComponent("Dialog") as Dialog;
 			int alto = Screen.height / 6;
 				
-			m_dialogEngine.Init( Dialog.TUTORIAL_SHOP_SURVIVAL, Global.Level, Screen.width, alto );
+			m_dialogEngine.Init( Dialog.DIALOG_SURVIVAL_SHOP, Global.Level, Screen.width, alto );
 			if( m_dialogEngine.Data == null )
 			{
 				DestroyObject( m_dialogEngine.gameObject );
@@ -1378,7 +1369,7 @@ public class WorldEngine : StateManager
 			GameObject dialogEngine = (GameObject)( Instantiate( Instance.dialog ) );
 			m_dialogEngine = dialogEngine.GetComponent("Dialog") as Dialog;
 			int alto = Screen.height / 6;
-			m_dialogEngine.Init( Dialog.TUTORIAL_END_LEVEL, Global.Level, Screen.width, alto );
+			m_dialogEngine.Init( Dialog.DIALOG_LEVEL_END, Global.Level, Screen.width, alto );
 			
 			if( m_dialogEngine.Data == null )
 			{
@@ -1539,7 +1530,7 @@ public class WorldEngine : StateManager
 				m_camera = new CCamera();
 				m_camera.MyCamera = camera;
 				m_camera.Goal = m_gameboard.MyPlayer.Character.transform;
-				m_camera.Mode = CCamera.OVERHEAD;
+				m_camera.Mode = CCamera.MODE_PLAYER;
 				
 				Physics.gravity = new Vector3( 0, -40.0f, 0 );	
 				
