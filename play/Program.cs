@@ -14,7 +14,7 @@ public class Host
 	public const int FRAMES_AFTER_INPUT = 10;
 	public const int FRAMES_DRAG = 10;
 
-	public const string HELP = "commands: click X Y | drag X1 Y1 X2 Y2 | key escape | type TEXT | wait SECONDS | screen | quit";
+	public const string HELP = "commands: click X Y | drag X1 Y1 X2 Y2 [X3 Y3 ...] | key escape | type TEXT | wait SECONDS | screen | quit";
 
 	// Builds the scenes and opens the first one
 	public Host()
@@ -47,7 +47,12 @@ public class Host
 				Click(Number(words, 1), Number(words, 2));
 				return true;
 			case "drag":
-				Drag(Number(words, 1), Number(words, 2), Number(words, 3), Number(words, 4));
+				float[] points = new float[Math.Max(4, (words.Length - 1) / 2 * 2)];
+				for(int i = 0; i < points.Length; i++)
+				{
+					points[i] = Number(words, i + 1);
+				}
+				Drag(points);
 				return true;
 			case "key":
 				if(words.Length > 1 && words[1].ToLowerInvariant() == "escape")
@@ -110,31 +115,36 @@ public class Host
 		Frames(FRAMES_AFTER_INPUT);
 	}
 
-	// Press at the first point, move to the second over some frames, release there
-	public void Drag(float _x1, float _y1, float _x2, float _y2)
+	// Press at the first point (x, y pairs), move through the next ones over some frames each, release at the last
+	public void Drag(params float[] _points)
 	{
-		Engine.PointerDown(_x1, _y1);
+		Engine.PointerDown(_points[0], _points[1]);
 		FingerGestures fingers = Fingers();
 		if(fingers != null)
 		{
-			fingers.FingerDown(Bottom(_x1, _y1));
+			fingers.FingerDown(Bottom(_points[0], _points[1]));
 		}
 		Frames(1);
-		for(int i = 1; i <= FRAMES_DRAG; i++)
+		for(int p = 2; p + 1 < _points.Length; p += 2)
 		{
-			float x = _x1 + (_x2 - _x1) * i / FRAMES_DRAG;
-			float y = _y1 + (_y2 - _y1) * i / FRAMES_DRAG;
-			Engine.PointerMove(x, y);
-			if(fingers != null && fingers == Fingers())
+			float x1 = _points[p - 2], y1 = _points[p - 1], x2 = _points[p], y2 = _points[p + 1];
+			for(int i = 1; i <= FRAMES_DRAG; i++)
 			{
-				fingers.FingerMove(Bottom(x, y));
+				float x = x1 + (x2 - x1) * i / FRAMES_DRAG;
+				float y = y1 + (y2 - y1) * i / FRAMES_DRAG;
+				Engine.PointerMove(x, y);
+				if(fingers != null && fingers == Fingers())
+				{
+					fingers.FingerMove(Bottom(x, y));
+				}
+				Frames(1);
 			}
-			Frames(1);
 		}
-		Engine.PointerUp(_x2, _y2);
+		float xUp = _points[_points.Length - 2], yUp = _points[_points.Length - 1];
+		Engine.PointerUp(xUp, yUp);
 		if(fingers != null && fingers == Fingers())
 		{
-			fingers.FingerUp(Bottom(_x2, _y2));
+			fingers.FingerUp(Bottom(xUp, yUp));
 		}
 		Frames(FRAMES_AFTER_INPUT);
 	}

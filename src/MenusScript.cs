@@ -294,7 +294,7 @@ public class MenusScript : StateManager
 				ChangeState(STATE_EXIT);
 				break;
 			default:
-				ChangeState(STATE_MENU_MAIN);
+				base.ChangeState(STATE_MENU_MAIN);
 				break;
 			}
 		}

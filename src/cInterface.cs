@@ -415,7 +415,7 @@ public class cInterface : StateManager
 			if(m_knockedEnemies == 1)
 				WorldEngine.Instance.PlaySoundFxStrike();
 			
-			if(_life == 0)
+			if(_life <= 0)
 			{
 				Global.Money += _moneyEnemy;
 			}		

@@ -301,8 +301,9 @@ namespace UnityEngine
 		internal bool Step()
 		{
 			object current = m_routine.Current;
-			// the host's frames run faster than real time: a yielded WWW is waited for, so its page comes in the next frame
-			if (current is WWW && !((WWW)current).Wait(20000))
+			// the host's frames run faster than real time: a yielded WWW is waited for, and its page comes in
+			// WWW.FRAMES_TO_ANSWER frames after it was asked for (as over a network, so "sending"/"loading" shows)
+			if (current is WWW && (Engine.FrameCount - ((WWW)current).m_frame < WWW.FRAMES_TO_ANSWER || !((WWW)current).Wait(20000)))
 				return true;
 			if (current is Coroutine && !((Coroutine)current).m_done)
 				return true;

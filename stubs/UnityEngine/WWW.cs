@@ -10,6 +10,8 @@ namespace UnityEngine
 	public class WWW
 	{
 		private static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { Proxy = new DirectLoopback(HttpClient.DefaultProxy), UseProxy = true }) { Timeout = TimeSpan.FromSeconds(20) };
+		internal const int FRAMES_TO_ANSWER = 30;	// a yielded WWW's page comes in a second of game time after it was asked for
+		internal readonly int m_frame = Engine.FrameCount;
 		private readonly Task m_task;
 		private volatile bool m_done;
 		private string m_text = string.Empty;

@@ -25,8 +25,10 @@ public class StateManager : MonoBehaviour
 		}
 	}
 	
+	// Un cambio sin pila: el nuevo estado empieza sin estados guardados
 	public virtual void ChangeState(int newState)
 	{
+		m_stateStack.Clear();
 		SetState(newState);
 	}
 	

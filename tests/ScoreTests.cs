@@ -1,0 +1,39 @@
+using UnityEngine;
+using Xunit;
+
+// cInterface.ReportFinalScore: the banner for the share of a wave knocked down, and the extra money
+public class ScoreTests
+{
+	[Theory]
+	[InlineData(5, 5, "MICRO STRIKE X1", 1, 0)]
+	[InlineData(6, 6, "MINI STRIKE X2", 1, 0)]
+	[InlineData(10, 10, "STRIKE X3", 2, 1)]
+	[InlineData(15, 15, "MEGA STRIKE X4", 3, 1)]
+	[InlineData(20, 20, "ULTRA STRIKE X5", 4, 1)]
+	[InlineData(4, 5, "GREAT", 0, 0)]
+	[InlineData(3, 6, "GOOD", 0, 0)]
+	[InlineData(1, 6, null, 0, 0)]
+	public void TheShareKnockedDownGivesTheBannerAndMoney(int _knocked, int _total, string _banner, int _times, int _strikes)
+	{
+		Host host = Game.Story(1, "tutorialShop", 1, "money", 1000);
+		Game.Play(host);
+		cInterface face = WorldEngine.Instance.MyInterface;
+		const float ANGLE = 7;
+		const int MONEY = 50;
+		for(int i = 0; i < _knocked; i++)
+		{
+			face.AddEnemyKnocked(MONEY, ANGLE, 100);
+		}
+		host.Frames(1);
+		Assert.True(Game.Shows(host, "X" + _knocked));
+		face.ReportFinalScore(_total, MONEY, ANGLE);
+		host.Frames(5);
+		foreach(string banner in new string[] { "MICRO STRIKE X1", "MINI STRIKE X2", "STRIKE X3", "MEGA STRIKE X4", "ULTRA STRIKE X5", "GREAT", "GOOD" })
+		{
+			Assert.Equal(banner == _banner, Game.Shows(host, banner));
+		}
+		host.Frames(40);
+		Assert.Equal(1000 + MONEY * _times, Global.Money);
+		Assert.Equal(_strikes, Global.Strikes);
+	}
+}
