@@ -29,6 +29,11 @@ public class Ball : Actor, IUnit
 	public const float THREE_ANGLE = 20.0f;
 	public const float THREE_DISTANCE = 20.0f;
 	
+	// The press makes the ball jump where it is; its power goes off as it lands (after the 0.3 s
+	// a zombie just stopped spends standing still, see Enemy STATE_IDLE)
+	public const float JUMP_TIME = 0.5f;
+	public const float JUMP_HEIGHT = 2.0f;
+	
 	private float m_positionY;
 	private Vector3 m_direction;
 	private float m_reach;
@@ -38,6 +43,7 @@ public class Ball : Actor, IUnit
 	private bool m_sleeping;
 	private bool m_targetBallReached;
 	private Enemy m_targetEnemy;
+	private float m_jumpTime;
 	
 	#region Initialization
 	public void Initialization(int type, Vector3 origin, Vector3 target, bool follow, bool velocity)
@@ -79,7 +85,7 @@ public class Ball : Actor, IUnit
 	#endregion
 	
 	#region Actions
-	// A press while it flies, once
+	// A press while it flies, once: the ball with a power jumps
 	public void ApplyAction()
 	{
 		if(m_state != STATE_FLY || m_actionApplied)
@@ -89,6 +95,15 @@ public class Ball : Actor, IUnit
 		m_actionApplied = true;
 		m_stopped = false;
 		
+		if(m_type == BallManager.BALL_EXPLODE || m_type == BallManager.BALL_NUCLEAR || m_type == BallManager.BALL_THREE)
+		{
+			m_jumpTime = JUMP_TIME;
+		}
+	}
+	
+	// Landed from the jump
+	private void ApplyPower()
+	{
 		switch(m_type)
 		{
 		case BallManager.BALL_EXPLODE:
@@ -249,11 +264,6 @@ public class Ball : Actor, IUnit
 	#endregion
 	
 	#region Update
-	public override void Destroy()
-	{
-		base.Destroy();
-	}
-	
 	public override void Logic()
 	{
 		base.Logic();
@@ -264,6 +274,18 @@ public class Ball : Actor, IUnit
 			
 			if(m_stopped || m_sleeping)
 			{
+				break;
+			}
+			
+			// In the air after the press, up and down where it was
+			if(m_jumpTime > 0)
+			{
+				m_jumpTime = Mathf.Clamp(m_jumpTime - Time.deltaTime, 0, JUMP_TIME);
+				Global.SetPosition(Character.transform, new Vector3(Character.transform.position.x, m_positionY + JUMP_HEIGHT * Mathf.Sin(Mathf.PI * m_jumpTime / JUMP_TIME), Character.transform.position.z));
+				if(m_jumpTime == 0)
+				{
+					ApplyPower();
+				}
 				break;
 			}
 			

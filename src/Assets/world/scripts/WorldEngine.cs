@@ -1047,7 +1047,7 @@ public class WorldEngine : StateManager
     {
     	// Pasamos al siguiente nivel
     	Global.AskToGoToMenuState = -1;
-    	Global.Level++;
+    	if( Global.Level < levelsData.Length - 1 ) Global.Level++;
 		Global.Experience += GameLevelManager.Instance.Experience;
     	BallManager.Instance.Save();
     	
