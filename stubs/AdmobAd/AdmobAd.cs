@@ -17,11 +17,6 @@ public class AdmobAd
 		return s_instance;
 	}
 
-	public bool BannerShown
-	{
-		get { return m_bannerShown; }
-	}
-
 	public void LoadBannerAd(BannerAdType adType, int topMargin, int leftMargin)
 	{
 		m_bannerLoaded = true;

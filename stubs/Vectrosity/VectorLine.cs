@@ -22,11 +22,6 @@ namespace Vectrosity
 			set { m_active = value; }
 		}
 
-		public Vector3[] points3
-		{
-			get { return m_points; }
-		}
-
 		// A circle of `segments` segments around origin, in the plane facing upVector.
 		public void MakeCircle(Vector3 origin, Vector3 upVector, float radius, int segments)
 		{
