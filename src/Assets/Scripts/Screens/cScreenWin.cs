@@ -16,14 +16,6 @@ public class cScreenWin : StateManager
 		this.ChangeState(STATE_NULL);
 	}
 	
-	void Start () 
-	{
-	}
-
-	void Destroy()
-	{
-	}
-
 	// Buttons wait for the end-of-level dialog, and answer once (the level is counted on leaving)
 	bool CanLeave()
 	{
