@@ -36,7 +36,7 @@ public class JobTests
 	}
 
 	// Runs frames until the condition holds (at most _frames), a little real time each for the network's answers
-	private static bool Wait(Host _host, Func<bool> _done, int _frames)
+	internal static bool Wait(Host _host, Func<bool> _done, int _frames)
 	{
 		for(int i = 0; i < _frames && !_done(); i++)
 		{
@@ -49,7 +49,7 @@ public class JobTests
 		return _done();
 	}
 
-	private static void Until(Host _host, Func<bool> _done, int _frames = 600)
+	internal static void Until(Host _host, Func<bool> _done, int _frames = 600)
 	{
 		Assert.True(Wait(_host, _done, _frames), "not reached in:\n" + string.Join("\n", _host.ScreenLines()));
 	}
@@ -231,8 +231,9 @@ public class JobTests
 		get { return WorldEngine.Instance.State; }
 	}
 
-	// Once the camera is back on the player and the zombies go on, turns to the nearest wave with the arrow buttons
-	private static void Face(Host _host)
+	// Once the camera is back on the player and the zombies go on, turns to the nearest wave with the arrow buttons,
+	// until the player stands ready to throw
+	internal static void Face(Host _host)
 	{
 		GameBoard board = WorldEngine.Instance.MyGameBoard;
 		Wait(_host, () => WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER && board.EnemyManager.State == EnemyManager.STATE_IDLE, 300);
@@ -242,10 +243,11 @@ public class JobTests
 			Game.Press(_host, Game.Shows(_host, "[m_arrowLeft]") ? "[m_arrowLeft]" : "[m_arrowRight]");
 			_host.Frames(60);
 		}
+		Wait(_host, () => board.MyPlayer.State == Player.STATE_IDLE, 30);
 	}
 
 	// Throws the ball picked straight ahead and presses the screen when it knocks a zombie down: a bomb or nuclear explodes
-	private static void ThrowAndPress(Host _host)
+	internal static void ThrowAndPress(Host _host)
 	{
 		GameBoard board = WorldEngine.Instance.MyGameBoard;
 		_host.Drag(240, 700, 240, 300);
@@ -446,7 +448,8 @@ public class JobTests
 		Until(host, () => State == WorldEngine.STATE_RUN && WorldEngine.Instance.MyGameBoard.EnemyManager.Patterns.Count > 0);
 	}
 
-	// Job 16: progress kept: the tutorial level won and left, the next run continues at the next level's shop
+	// Job 16: progress kept: the tutorial level won and left, the next run continues at the next level's shop;
+	// a ball unlocked and bought there is kept for the run after
 	[Fact]
 	public void ProgressIsKeptForTheNextRun()
 	{
@@ -465,5 +468,14 @@ public class JobTests
 		Game.Press(host, "PLAY");
 		Until(host, () => Engine.CurrentScene == "Engine" && Game.Shows(host, "SHOP"));
 		Assert.True(Game.Shows(host, "MONEY 1000$") && Game.Shows(host, "EXPERIENCE 900"));
+		Game.Skip(host);
+		Game.Press(host, "UNLOCK 100");
+		Game.Press(host, "[m_ballsTextures_1]");
+		Game.Press(host, "NEXT");
+		host = new Host();
+		BallManager.Instance.Init();
+		Assert.True(BallManager.Instance.UnlockedBalls[BallManager.BALL_ICE]);
+		Assert.False(BallManager.Instance.UnlockedBalls[BallManager.BALL_BIG]);
+		Assert.Equal(1, BallManager.Instance.AmountBalls[BallManager.BALL_ICE]);
 	}
 }

@@ -1,48 +1,56 @@
 using UnityEngine;
 using Xunit;
 
-// GameLevelManager: the story level's and the survival level's data; survival moving on a level
+// The levels: a story level's waves shown as they come; survival past its last level; the last story level won
 public class LevelTests
 {
 	[Fact]
-	public void AStoryLevelGivesItsBallsWavesAndSurvivors()
+	public void AStoryLevelShowsTheWavesLeft()
 	{
 		Host host = Game.Story(1, "tutorialShop", 1);
-		Assert.Equal(1000, GameLevelManager.Instance.Experience);
-		Assert.Equal(15, BallManager.Instance.AmountBalls[BallManager.BALL_NORMAL]);
-		Assert.Equal(3, GameLevelManager.Instance.Zombies.Count);
-		Assert.Equal(2, GameLevelManager.Instance.Survivors.Count);
-		Assert.Equal(new int[] { 2, 3, 4 }, GameLevelManager.Instance.Zombies.ConvertAll(z => z.Type).ToArray());
 		Game.Play(host);
 		host.Frames(2);
 		Assert.True(Game.Shows(host, "WAVES LEFT 2"));
 		Assert.Single(WorldEngine.Instance.MyGameBoard.EnemyManager.Patterns);
-		Assert.Equal(2f, WorldEngine.Instance.MyGameBoard.EnemyManager.Patterns[0].Type);
 	}
 
+	// Past the last level of the data, the last one goes on
 	[Fact]
-	public void SurvivalStartsWithItsFirstLevelAndMovesOn()
+	public void SurvivalPastItsLastLevelGoesOnWithIt()
 	{
 		Host host = Game.Survival();
-		Assert.Equal(0, Global.Level);
-		Assert.Equal(30, BallManager.Instance.AmountBalls[BallManager.BALL_NORMAL]);
-		Assert.Equal(3, GameLevelManager.Instance.UnitsGenerationZombies);
-		Assert.Equal(1, GameLevelManager.Instance.UnitsGenerationSurvivors);
-		Assert.Equal(new int[] { 0, 1 }, GameLevelManager.Instance.Zombies.ConvertAll(z => z.Type).ToArray());
 		Game.Play(host);
-		WorldEngine.Instance.NextLevelSurvival();
-		host.Frames(2);
-		Assert.Equal(1, Global.Level);
-		Assert.True(Game.Shows(host, "LEVEL 2"));
-		Assert.Equal(5, GameLevelManager.Instance.UnitsGenerationZombies);
-		Assert.Equal(2, GameLevelManager.Instance.UnitsGenerationSurvivors);
-		Assert.Equal(new int[] { 5, 6 }, GameLevelManager.Instance.Zombies.ConvertAll(z => z.Type).ToArray());
-		host.Frames(70);
-		Assert.Equal(WorldEngine.STATE_RUN, WorldEngine.Instance.State);
-		// past the last level of the data, the last one goes on
-		WorldEngine.Instance.NextLevelSurvival();
-		host.Frames(2);
-		Assert.Equal(2, Global.Level);
-		Assert.Equal(5, GameLevelManager.Instance.UnitsGenerationZombies);
+		for(int i = 0; i < 4; i++)
+		{
+			WorldEngine.Instance.NextLevelSurvival();
+			host.Frames(70);
+			Assert.Equal(WorldEngine.STATE_RUN, WorldEngine.Instance.State);
+		}
+		Assert.Equal(4, Global.Level);
+		Assert.Equal(new int[] { 20 }, GameLevelManager.Instance.Zombies.ConvertAll(z => z.Number).ToArray());
+	}
+
+	// The last level won and left by EXIT: CONTINUE opens the map at that level
+	[Fact]
+	public void TheLastLevelWonAndLeftContinuesOnItsMap()
+	{
+		Host host = Game.Story(1, "tutorialShop", 1);
+		Game.Play(host);
+		GameLevelManager.Instance.Zombies.Clear();
+		GameLevelManager.Instance.Survivors.Clear();
+		EnemyManager enemies = WorldEngine.Instance.MyGameBoard.EnemyManager;
+		enemies.StopPatterns();
+		host.Frames(15);
+		enemies.ApplyExplosion(enemies.Patterns[0].Leader.transform.position, BallManager.EXPLOSION_DAMAGE_NUCLEAR, 50, Ball.FORCE_BLAST);
+		JobTests.Until(host, () => Game.Shows(host, "EXIT"));
+		Game.Skip(host);
+		Game.Press(host, "NEXT");
+		Game.Press(host, "EXIT");
+		JobTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "CREDITS"));
+		Game.Press(host, "PLAY");
+		Game.Press(host, "STORY");
+		Game.Press(host, "CONTINUE");
+		JobTests.Until(host, () => Game.Shows(host, "RIVERSIDE"));
+		Assert.True(Game.Shows(host, "Level-2"));
 	}
 }

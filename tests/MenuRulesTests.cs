@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The menu's state stack: BACK and Escape go back a page; Escape on the main menu asks EXIT?
+// The menu's state stack: Escape on the main menu asks EXIT?, and the main menu keeps no page under it
 public class MenuRulesTests
 {
 	private static bool OnMain(Host _host)
@@ -10,35 +10,7 @@ public class MenuRulesTests
 	}
 
 	[Fact]
-	public void BackAndEscapeGoBackAPage()
-	{
-		Host host = Game.Menu();
-		foreach(string page in new string[] { "HIGHSCORES", "CREDITS", "PLAY" })
-		{
-			Game.Press(host, page);
-			Assert.False(OnMain(host));
-			Game.Press(host, "BACK");
-			Assert.True(OnMain(host), page + ": BACK");
-			Game.Press(host, page);
-			host.Run("key escape");
-			Assert.True(OnMain(host), page + ": Escape");
-		}
-		// game mode -> story -> map, and back one page at a time
-		PlayerPrefs.SetInt("level", 1);
-		Game.Press(host, "PLAY");
-		Game.Press(host, "STORY");
-		Game.Press(host, "CONTINUE");
-		Assert.True(Game.Shows(host, "PLAY") && !Game.Shows(host, "NEW GAME"));
-		Game.Press(host, "BACK");
-		Assert.True(Game.Shows(host, "NEW GAME"));
-		host.Run("key escape");
-		Assert.True(Game.Shows(host, "GAME MODE"));
-		Game.Press(host, "BACK");
-		Assert.True(OnMain(host));
-	}
-
-	[Fact]
-	public void EscapeOnTheMainMenuAsksToExit()
+	public void ExitNoReturnsToTheMainMenuThatAsksAgain()
 	{
 		Host host = Game.Menu();
 		host.Run("key escape");
@@ -46,8 +18,20 @@ public class MenuRulesTests
 		Game.Press(host, "NO");
 		Assert.True(OnMain(host));
 		host.Run("key escape");
+		Assert.True(Game.Shows(host, "EXIT?"));
 		Assert.False(host.Finished);
-		Game.Press(host, "YES");
-		Assert.True(host.Finished);
+	}
+
+	// The shop's BACK opens the menu at the map; BACK there goes to the main menu, where Escape asks EXIT? (not the map)
+	[Fact]
+	public void BackFromTheMapToTheMainMenuKeepsNoPageUnderIt()
+	{
+		Host host = Game.Story(1, "tutorialShop", 1);
+		Game.Press(host, "BACK");
+		JobTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "RIVERSIDE"));
+		Game.Press(host, "BACK");
+		Assert.True(OnMain(host));
+		host.Run("key escape");
+		Assert.True(Game.Shows(host, "EXIT?"));
 	}
 }

@@ -1,9 +1,28 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // cInterface.ReportFinalScore: the banner for the share of a wave knocked down, and the extra money
 public class ScoreTests
 {
+	// Survival's wave of ten, knocked down whole by a nuclear: a strike, its extra money, the prize slot machine
+	[Fact]
+	public void ANuclearKnockingASurvivalWaveOfTenIsAStrike()
+	{
+		Host host = Game.Survival();
+		GameLevelManager.Instance.Zombies.RemoveAll(z => z.Number != 10);
+		Game.Skip(host);
+		Game.Press(host, "[m_ballsTextures_6]");
+		Game.Play(host);
+		JobTests.Face(host);
+		Game.Press(host, "NUCLEAR 1");
+		JobTests.ThrowAndPress(host);
+		JobTests.Until(host, () => Game.Shows(host, "STRIKE X3"));
+		Assert.Equal(1, Global.Strikes);
+		JobTests.Until(host, () => host.ScreenLines().Any(l => l.StartsWith("text \"PRESS FOR PRIZE")));
+		Assert.Equal(5000 - 600 + 10 * 50 + 2 * 50, Global.Money);
+	}
+
 	[Theory]
 	[InlineData(5, 5, "MICRO STRIKE X1", 1, 0)]
 	[InlineData(6, 6, "MINI STRIKE X2", 1, 0)]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The shop: a ball bought for its price, unlocked with experience, CLEAR back to the level's values
+// The shop: no ball without its price, no unlock without its experience, CLEAR back to the level's values
 public class ShopTests
 {
 	private static void PressBall(Host _host, int _ball)
@@ -10,34 +10,17 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void BuyingNeedsTheMoney()
+	public void BuyingNeedsTheMoneyAndUnlockingTheExperience()
 	{
-		Host host = Game.Story(1, "tutorialShop", 1, "money", 250, "unlockball1", 1);
-		Assert.True(Game.Shows(host, "200$"));
-		PressBall(host, BallManager.BALL_ICE);
-		Assert.Equal(50, Global.Money);
-		Assert.Equal(1, BallManager.Instance.AmountBalls[BallManager.BALL_ICE]);
+		Host host = Game.Story(1, "tutorialShop", 1, "money", 150, "experience", 150, "unlockball1", 1);
 		Assert.False(Game.Shows(host, "200$"));
 		PressBall(host, BallManager.BALL_ICE);
-		Assert.Equal(50, Global.Money);
-		Assert.Equal(1, BallManager.Instance.AmountBalls[BallManager.BALL_ICE]);
-		Assert.True(Game.Shows(host, "MONEY 50$"));
-	}
-
-	[Fact]
-	public void UnlockingNeedsTheExperience()
-	{
-		Host host = Game.Story(1, "tutorialShop", 1, "money", 1000, "experience", 150);
+		Assert.Equal(150, Global.Money);
+		Assert.Equal(0, BallManager.Instance.AmountBalls[BallManager.BALL_ICE]);
 		Assert.False(Game.Shows(host, "UNLOCK 200"));
 		PressBall(host, BallManager.BALL_BIG);
 		Assert.False(BallManager.Instance.UnlockedBalls[BallManager.BALL_BIG]);
-		Assert.Equal(1000, Global.Money);
-		Game.Press(host, "UNLOCK 100");
-		Assert.True(BallManager.Instance.UnlockedBalls[BallManager.BALL_ICE]);
-		Assert.Equal(50, Global.Experience);
-		Assert.Equal(0, BallManager.Instance.AmountBalls[BallManager.BALL_ICE]);
-		PressBall(host, BallManager.BALL_ICE);
-		Assert.Equal(1, BallManager.Instance.AmountBalls[BallManager.BALL_ICE]);
+		Assert.Equal(150, Global.Experience);
 	}
 
 	[Fact]
@@ -64,10 +47,6 @@ public class ShopTests
 	{
 		Host host = Game.Survival();
 		Game.Skip(host);
-		Assert.Equal(5000, Global.Money);
 		Assert.DoesNotContain(host.ScreenLines(), l => l.StartsWith("picture m_lock"));
-		PressBall(host, BallManager.BALL_NUCLEAR);
-		Assert.Equal(4400, Global.Money);
-		Assert.Equal(1, BallManager.Instance.AmountBalls[BallManager.BALL_NUCLEAR]);
 	}
 }

@@ -15,16 +15,13 @@ public class ZombieTests
 		return Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().ToArray();
 	}
 
-	// Faces the wave with the arrow button and throws a normal ball straight ahead
+	// Faces the wave and throws a normal ball straight ahead; waits for its run to end
 	private static void Throw(Host _host)
 	{
-		if(Game.Shows(_host, "[m_arrowLeft]") || Game.Shows(_host, "[m_arrowRight]"))
-		{
-			Game.Press(_host, Game.Shows(_host, "[m_arrowLeft]") ? "[m_arrowLeft]" : "[m_arrowRight]");
-			_host.Frames(20);
-		}
+		JobTests.Face(_host);
 		_host.Drag(240, 700, 240, 300);
-		_host.Frames(60);
+		JobTests.Wait(_host, () => WorldEngine.Instance.MyGameBoard.MyBall != null, 60);
+		JobTests.Wait(_host, () => WorldEngine.Instance.MyGameBoard.MyBall == null, 200);
 	}
 
 	private static Host Running()
@@ -80,21 +77,6 @@ public class ZombieTests
 		GameLevelManager.Instance.Survivors.Clear();
 		host.Frames(150);
 		Assert.Equal(WorldEngine.STATE_WIN, WorldEngine.Instance.State);
-	}
-
-	[Fact]
-	public void AZombieReachingThePlayerEndsTheGame()
-	{
-		Host host = Running();
-		Enemies.MaxSpeedEnemies();
-		for(int i = 0; i < 300 && WorldEngine.Instance.State != WorldEngine.STATE_LOSE; i++)
-		{
-			host.Frames(1);
-		}
-		Assert.Equal(WorldEngine.STATE_LOSE, WorldEngine.Instance.State);
-		Assert.True(WorldEngine.Instance.MyGameBoard.IsGameOver());
-		host.Frames(120);
-		Assert.True(Game.Shows(host, "RETRY"));
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Stands in for the AdMob plug-in's AdmobAd: shows no advert, only keeps whether the banner is loaded and shown.
+// Stands in for the AdMob plug-in's AdmobAd: shows no advert.
 public class AdmobAd
 {
 	public enum BannerAdType
@@ -7,8 +7,6 @@ public class AdmobAd
 	}
 
 	private static AdmobAd s_instance;
-	private bool m_bannerLoaded;
-	private bool m_bannerShown;
 
 	public static AdmobAd Instance()
 	{
@@ -19,16 +17,13 @@ public class AdmobAd
 
 	public void LoadBannerAd(BannerAdType adType, int topMargin, int leftMargin)
 	{
-		m_bannerLoaded = true;
 	}
 
 	public void ShowBannerAd()
 	{
-		m_bannerShown = m_bannerLoaded;
 	}
 
 	public void HideBannerAd()
 	{
-		m_bannerShown = false;
 	}
 }

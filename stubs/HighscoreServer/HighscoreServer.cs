@@ -82,10 +82,8 @@ public class HighscoreServer
 				{
 					// headers are not needed
 				}
-				int status;
-				string body = Answer(requestLine, out status);
-				byte[] bytes = Encoding.UTF8.GetBytes(body);
-				string head = "HTTP/1.1 " + status + " " + (status == 200 ? "OK" : status == 400 ? "Bad Request" : status == 404 ? "Not Found" : "Method Not Allowed") + "\r\n"
+				byte[] bytes = Encoding.UTF8.GetBytes(Answer(requestLine));
+				string head = "HTTP/1.1 200 OK\r\n"
 					+ "Content-Type: text/plain; charset=utf-8\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n";
 				stream.Write(Encoding.ASCII.GetBytes(head));
 				stream.Write(bytes);
@@ -96,62 +94,24 @@ public class HighscoreServer
 		}
 	}
 
-	// Does the page's work; returns the body and sets the HTTP status.
-	private string Answer(string requestLine, out int status)
+	// Does the page's work (the game's two GETs: Insert and Consult); returns the body.
+	private string Answer(string requestLine)
 	{
-		string[] parts = (requestLine ?? "").Split(' ');
-		if (parts.Length != 3 || parts[0] != "GET")
-		{
-			status = 405;
-			return "only GET";
-		}
-		Uri uri;
-		if (!Uri.TryCreate(parts[1].StartsWith("/") ? "http://localhost" + parts[1] : parts[1], UriKind.Absolute, out uri))
-		{
-			status = 400;
-			return "bad URL";
-		}
-		if (uri.AbsolutePath.EndsWith("ZombieBowling_Insert.php"))
-			return Insert(ParseQuery(uri.Query), out status);
-		if (uri.AbsolutePath.EndsWith("ZombieBowling_Consult.php"))
-		{
-			status = 200;
-			lock (m_lock)
-			{
-				// most money first; equal money: in the order they came
-				return string.Join("#", m_scores.OrderByDescending(s => int.Parse(s[1])).Select(s => string.Join(";", s) + ";"));
-			}
-		}
-		status = 404;
-		return "not found";
-	}
-
-	private string Insert(Dictionary<string, string> query, out int status)
-	{
-		status = 400;
-		string name;
-		if (!query.TryGetValue("name", out name))
-			return "missing name";
-		string[] score = new string[5];
-		// ';' and '#' separate the fields and records of the consult page
-		score[0] = new string(name.Where(c => c != ';' && c != '#' && !char.IsControl(c)).ToArray());
-		string[] keys = { "money", "strikes", "level" };
-		for (int i = 0; i < keys.Length; i++)
-		{
-			string text;
-			int value;
-			if (!query.TryGetValue(keys[i], out text) || !int.TryParse(text, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out value))
-				return "missing or non-numeric " + keys[i];
-			score[i + 1] = value.ToString(CultureInfo.InvariantCulture);
-		}
-		score[4] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		string path = requestLine.Split(' ')[1];
+		Uri uri = new Uri(path.StartsWith("/") ? "http://localhost" + path : path);
 		lock (m_lock)
 		{
-			m_scores.Add(score);
-			File.AppendAllText(m_file, string.Join(";", score) + "\n");
+			if (uri.AbsolutePath.EndsWith("ZombieBowling_Insert.php"))
+			{
+				Dictionary<string, string> query = ParseQuery(uri.Query);
+				string[] score = { query["name"], query["money"], query["strikes"], query["level"], DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) };
+				m_scores.Add(score);
+				File.AppendAllText(m_file, string.Join(";", score) + "\n");
+				return "OK";
+			}
+			// most money first; equal money: in the order they came
+			return string.Join("#", m_scores.OrderByDescending(s => int.Parse(s[1])).Select(s => string.Join(";", s) + ";"));
 		}
-		status = 200;
-		return "OK";
 	}
 
 	private static Dictionary<string, string> ParseQuery(string query)
@@ -172,11 +132,6 @@ static class Program
 {
 	static void Main(string[] args)
 	{
-		if (args.Length < 2)
-		{
-			Console.Error.WriteLine("usage: HighscoreServer PORT SCORES-FILE");
-			Environment.Exit(2);
-		}
 		HighscoreServer server = new HighscoreServer(int.Parse(args[0]), args[1]);
 		server.Start();
 		Console.WriteLine("listening on 127.0.0.1:" + server.Port);

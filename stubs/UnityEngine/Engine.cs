@@ -4,10 +4,10 @@
 //   PointerDown/PointerMove/PointerUp(x, y), Tap(x, y), Key(key), Type(text)   (GUI pixels, origin top-left),
 //   Drawn (what the last frame's OnGUI drew), Output (where Debug.Log, ExternalEval and scene changes print).
 // Additions: FrameCount (frames run since Reset). Printed lines: "scene: NAME" on every LoadScene, "eval: SCRIPT" for
-//   Application.ExternalEval, "Warning: "/"Error: " before Debug.LogWarning/LogError.
-//   Errors: exceptions thrown by scripts' messages and coroutines; as in the engine they are logged
-//   ("Exception: TYPE: MESSAGE at ...") and the frame goes on. Cleared by Reset.
-// Frame order: Start (behaviours not yet started), Update, coroutines (not those started this frame), LateUpdate,
+//   Application.ExternalEval, "Error: " before Debug.LogError.
+//   Exceptions thrown by scripts' messages and coroutines are logged as in the engine ("Exception: TYPE: MESSAGE at ...")
+//   and the frame goes on.
+// Frame order: Start (behaviours not yet started), Update, coroutines (not those started this frame),
 //   OnTriggerEnter checks, OnGUI (fresh GUI state for each behaviour), destroy queue, pending LoadLevel, one-frame input cleared.
 // Tap also moves the pointer (Input.mousePosition). Reset also sets Screen back to 480 x 800.
 // Host-made assets: new Texture2D(name, width, height), new Font(name), new TextAsset(name, text), TextAsset.FromFile(path);
@@ -24,7 +24,6 @@ namespace UnityEngine
 		public string Text;		// the text, the button's label, the picture's (texture's) name, the field's text
 		public Rect Rect;		// in screen pixels (after GUI.matrix and scroll views), origin top-left
 		internal bool m_glyphs;	// a text being put together from glyph draws
-		public override string ToString() { return Kind + " \"" + Text + "\" " + Rect; }
 	}
 
 	public static class Engine
@@ -42,7 +41,6 @@ namespace UnityEngine
 		public static string CurrentScene;
 		public static bool QuitRequested;
 		public static int FrameCount;
-		public static List<Exception> Errors = new List<Exception>();
 		public static List<Drawn> Drawn = new List<Drawn>();
 		public static Action<string> Output = Console.WriteLine;
 
@@ -86,7 +84,6 @@ namespace UnityEngine
 			CurrentScene = null;
 			QuitRequested = false;
 			FrameCount = 0;
-			Errors.Clear();
 			Time.time = 0;
 			Physics.gravity = new Vector3(0, -9.81f, 0);
 			Screen.width = 480;
@@ -97,9 +94,9 @@ namespace UnityEngine
 			PlayerPrefs.Unload();
 		}
 
-		public static void PointerDown(float x, float y) { Input.PointerDown(x, y); }
+		public static void PointerDown(float x, float y) { Input.PointerMove(x, y); }
 		public static void PointerMove(float x, float y) { Input.PointerMove(x, y); }
-		public static void PointerUp(float x, float y) { Input.PointerUp(x, y); }
+		public static void PointerUp(float x, float y) { Input.PointerMove(x, y); }
 		public static void Key(KeyCode key) { Input.s_keysDown.Add(key); }
 		public static void Type(string text) { GUI.s_typed = text; }
 
@@ -139,9 +136,6 @@ namespace UnityEngine
 				if (!running)
 					s_coroutines.Remove(co);
 			}
-			foreach (MonoBehaviour b in Live())
-				if (b.m_started && b.enabled)
-					Send(b, "LateUpdate");
 			Physics.CheckTriggers(s_touching);
 			GUI.Clear();
 			Drawn = GUI.s_drawn;
@@ -206,7 +200,6 @@ namespace UnityEngine
 		// as the engine does, a script's exception is logged and the frame goes on
 		internal static void Fail(Exception e)
 		{
-			Errors.Add(e);
 			Print("Exception: " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
 		}
 

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		private Dictionary<int, Color> m_pixels;
 		internal bool m_font;
 
 		public Texture2D(int width, int height)
@@ -28,9 +27,6 @@ namespace UnityEngine
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			if (m_pixels == null)
-				m_pixels = new Dictionary<int, Color>();
-			m_pixels[y * width + x] = color;
 		}
 
 		public void Apply()
@@ -45,11 +41,8 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Shader shader;
 		public Texture mainTexture;
-		public Color color = Color.white;
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; }
+		public Material(Shader shader) { }
 	}
 
 	public struct CharacterInfo
@@ -58,7 +51,6 @@ namespace UnityEngine
 		public Rect uv;
 		public Rect vert;
 		public float width;
-		public int size;
 		public bool flipped;
 	}
 
@@ -67,8 +59,6 @@ namespace UnityEngine
 	{
 		public const float GLYPH_WIDTH = 20, GLYPH_HEIGHT = 28;
 		public Material material;
-
-		public Font() : this("font") { }
 
 		public Font(string name)
 		{
@@ -79,15 +69,12 @@ namespace UnityEngine
 			material.mainTexture = texture;
 		}
 
-		public bool GetCharacterInfo(char ch, out CharacterInfo info) { return GetCharacterInfo(ch, out info, 0); }
-
-		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size)
+		public bool GetCharacterInfo(char ch, out CharacterInfo info)
 		{
 			info = new CharacterInfo();
 			if (ch < 32 || char.IsControl(ch))
 				return false;
 			info.index = ch;
-			info.size = size;
 			info.width = GLYPH_WIDTH;
 			info.vert = new Rect(0, 0, GLYPH_WIDTH, -GLYPH_HEIGHT);
 			info.uv = new Rect(ch, 0, 1, 1);
@@ -119,7 +106,6 @@ namespace UnityEngine
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static Color color = Color.white;
 		public static GUISkin skin = s_defaultSkin;
-		public static bool enabled = true;
 
 		internal static void Clear()
 		{
@@ -133,7 +119,6 @@ namespace UnityEngine
 			matrix = Matrix4x4.identity;
 			color = Color.white;
 			skin = s_defaultSkin;
-			enabled = true;
 			s_offsets.Clear();
 			s_clips.Clear();
 		}
@@ -175,7 +160,7 @@ namespace UnityEngine
 			if (!Visible(r))
 				return false;
 			Record("button", label, r);
-			if (!enabled || s_tap == null || !r.Contains(s_tap.Value) || (s_clips.Count > 0 && !s_clips.Peek().Contains(s_tap.Value)))
+			if (s_tap == null || !r.Contains(s_tap.Value) || (s_clips.Count > 0 && !s_clips.Peek().Contains(s_tap.Value)))
 				return false;
 			s_tap = null;
 			return true;
@@ -238,8 +223,6 @@ namespace UnityEngine
 				s_clips.Pop();
 			}
 		}
-
-		public static string TextField(Rect position, string text) { return TextField(position, text, int.MaxValue); }
 
 		public static string TextField(Rect position, string text, int maxLength)
 		{

@@ -10,10 +10,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Print(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Log("Warning: " + message); }
 		public static void LogError(object message) { Log("Error: " + message); }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
 	public static class Application
@@ -48,8 +46,6 @@ namespace UnityEngine
 						string key = Unescape(p[1]), v = Unescape(p[2]);
 						if (p[0] == "i")
 							s_values[key] = int.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
-						else if (p[0] == "f")
-							s_values[key] = float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
 						else
 							s_values[key] = v;
 					}
@@ -86,24 +82,15 @@ namespace UnityEngine
 			List<string> lines = new List<string>();
 			foreach (KeyValuePair<string, object> kv in Values)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string v = kv.Value is float ? ((float)kv.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString();
-				lines.Add(type + "\t" + Escape(kv.Key) + "\t" + Escape(v));
+				lines.Add((kv.Value is int ? "i" : "s") + "\t" + Escape(kv.Key) + "\t" + Escape(kv.Value.ToString()));
 			}
 			File.WriteAllLines(Path, lines, new UTF8Encoding(false));
 		}
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
-		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
@@ -133,7 +120,6 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length;
 	}
 
 	public class AudioSource : Behaviour
@@ -144,15 +130,12 @@ namespace UnityEngine
 		public bool isPlaying { get { return m_playing; } }
 		public void Play() { m_playing = clip != null; }
 		public void Stop() { m_playing = false; }
-		public void Pause() { m_playing = false; }
 		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volume) { }
 	}
 
 	public class Animator : Behaviour
 	{
-		private readonly Dictionary<string, int> m_integers = new Dictionary<string, int>();
-		public void SetInteger(string name, int value) { m_integers[name] = value; }
+		public void SetInteger(string name, int value) { }
 	}
 
 	public enum WrapMode
@@ -166,87 +149,46 @@ namespace UnityEngine
 
 	public enum PlayMode
 	{
-		StopSameLayer = 0,
 		StopAll = 4
 	}
 
 	public class AnimationState
 	{
-		public string name;
 		public WrapMode wrapMode;
-		public float speed = 1f;
-		public float time;
-		public bool enabled;
 	}
 
 	public class Animation : Behaviour
 	{
-		private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
-		public WrapMode wrapMode;
-
-		public AnimationState this[string name]
-		{
-			get
-			{
-				AnimationState s;
-				if (!m_states.TryGetValue(name, out s))
-				{
-					s = new AnimationState();
-					s.name = name;
-					m_states[name] = s;
-				}
-				return s;
-			}
-		}
-
-		public bool Play() { return true; }
-		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
-
-		public bool Play(string name, PlayMode mode)
-		{
-			foreach (AnimationState s in m_states.Values)
-				s.enabled = false;
-			this[name].enabled = true;
-			this[name].time = 0;
-			return true;
-		}
-
-		public void Stop() { foreach (AnimationState s in m_states.Values) s.enabled = false; }
+		public AnimationState this[string name] { get { return new AnimationState(); } }
+		public bool Play(string name, PlayMode mode) { return true; }
 	}
 
 	public class LineRenderer : Component
 	{
 		public bool enabled = true;
 		public Material material;
-		public Color startColor, endColor;
-		public float startWidth, endWidth;
-		public Vector3[] positions = new Vector3[0];
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
-		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetColors(Color start, Color end) { }
+		public void SetWidth(float start, float end) { }
+		public void SetVertexCount(int count) { }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public class TextMesh : Component
 	{
 		public string text = string.Empty;
-		public Color color = Color.white;
 	}
 
 	public class TextAsset : Object
 	{
 		private readonly string m_text;
-		public TextAsset(string text) : this(string.Empty, text) { }
 		public TextAsset(string name, string text) { this.name = name; m_text = text; }
 		public static TextAsset FromFile(string path) { return new TextAsset(System.IO.Path.GetFileNameWithoutExtension(path), File.ReadAllText(path)); }
 		public string text { get { return m_text; } }
-		public override string ToString() { return m_text; }
 	}
 
 	public enum FogMode
 	{
 		Linear = 1,
-		Exponential = 2,
 		ExponentialSquared = 3
 	}
 
@@ -262,6 +204,5 @@ namespace UnityEngine
 
 	public class Light : Behaviour
 	{
-		public Color color = Color.white;
 	}
 }

@@ -69,9 +69,6 @@ namespace UnityEngine
 				place(copy.transform);
 			foreach (Component c in made)
 				CopyFields(c, map[c], map);
-			foreach (Component c in made)
-				if (map[c] is MonoBehaviour && ((Component)map[c]).gameObject.activeInHierarchy)
-					Engine.Send((Component)map[c], "Awake");
 			return map[original];
 		}
 
@@ -93,7 +90,7 @@ namespace UnityEngine
 			{
 				if (c is Transform || !c)
 					continue;
-				Component n = go.Attach(c.GetType(), false);
+				Component n = go.Attach(c.GetType());
 				map[c] = n;
 				made.Add(c);
 			}
@@ -141,23 +138,15 @@ namespace UnityEngine
 		{
 			this.name = name;
 			Engine.s_objects.Add(this);
-			m_transform = (Transform)Attach(typeof(Transform), false);
-		}
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
+			m_transform = (Transform)Attach(typeof(Transform));
 		}
 
 		public Transform transform { get { return m_transform; } }
 		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy { get { return m_activeSelf && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { m_activeSelf = value; } }
 		public void SetActive(bool value) { m_activeSelf = value; }
 
-		internal Component Attach(Type type, bool awake)
+		internal Component Attach(Type type)
 		{
 			Component.s_pendingOwner = this;
 			Component c;
@@ -173,17 +162,13 @@ namespace UnityEngine
 			m_components.Add(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
-			{
 				Engine.s_behaviours.Add(mb);
-				if (awake && activeInHierarchy)
-					Engine.Send(mb, "Awake");
-			}
 			return c;
 		}
 
-		public Component AddComponent(Type type) { return Attach(type, true); }
-		public T AddComponent<T>() where T : Component { return (T)Attach(typeof(T), true); }
-		public Component AddComponent(string className) { return Attach(Engine.FindType(className), true); }
+		public Component AddComponent(Type type) { return Attach(type); }
+		public T AddComponent<T>() where T : Component { return (T)Attach(typeof(T)); }
+		public Component AddComponent(string className) { return Attach(Engine.FindType(className)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -212,14 +197,6 @@ namespace UnityEngine
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Engine.s_objects)
-				if (go.name == name && go && !go.m_prefab && go.activeInHierarchy)
-					return go;
-			return null;
-		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
@@ -262,15 +239,10 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject != null ? m_gameObject.transform : null; } }
 		public override string name { get { return m_gameObject != null ? m_gameObject.name : base.name; } set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-		public Rigidbody rigidbody { get { return m_gameObject.rigidbody; } }
 		public Collider collider { get { return m_gameObject.collider; } }
-		public Animation animation { get { return m_gameObject.animation; } }
 		public AudioSource audio { get { return m_gameObject.audio; } }
 		public Camera camera { get { return m_gameObject.camera; } }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() where T : Component { return m_gameObject.GetComponents<T>(); }
 
 		internal override void DestroyNow()
@@ -304,8 +276,6 @@ namespace UnityEngine
 			// the host's frames run faster than real time: a yielded WWW is waited for, and its page comes in
 			// WWW.FRAMES_TO_ANSWER frames after it was asked for (as over a network, so "sending"/"loading" shows)
 			if (current is WWW && (Engine.FrameCount - ((WWW)current).m_frame < WWW.FRAMES_TO_ANSWER || !((WWW)current).Wait(20000)))
-				return true;
-			if (current is Coroutine && !((Coroutine)current).m_done)
 				return true;
 			return Advance();
 		}

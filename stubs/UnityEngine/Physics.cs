@@ -8,20 +8,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public Vector3 normal;
-		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-	}
-
-	[Flags]
-	public enum CollisionFlags
-	{
-		None = 0,
-		Sides = 1,
-		Above = 2,
-		Below = 4
 	}
 
 	// a collider is a box: the object's position and scale (times the box's center and size)
@@ -29,7 +16,6 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 		public bool enabled = true;
-		public Rigidbody attachedRigidbody { get { return gameObject.rigidbody; } }
 
 		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
@@ -62,15 +48,13 @@ namespace UnityEngine
 		public float height = 2f;
 		public float stepOffset = 0.3f;
 		private bool m_grounded;
-		private Vector3 m_velocity;
 
 		internal override Vector3 LocalSize { get { return new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2); } }
 		internal override Vector3 LocalCenter { get { return center; } }
 		public bool isGrounded { get { return m_grounded; } }
-		public Vector3 velocity { get { return m_velocity; } }
 
 		// moves; a solid collider below stops the fall (the bottom rests on its top)
-		public CollisionFlags Move(Vector3 motion)
+		public void Move(Vector3 motion)
 		{
 			Vector3 min, max;
 			Box(out min, out max);
@@ -96,8 +80,6 @@ namespace UnityEngine
 				if (min.y < top)
 					transform.position += new Vector3(0, top - min.y, 0);
 			}
-			m_velocity = motion / Time.deltaTime;
-			return m_grounded ? CollisionFlags.Below : CollisionFlags.None;
 		}
 	}
 
@@ -120,8 +102,6 @@ namespace UnityEngine
 			away.y = 0;
 			away = away.sqrMagnitude < 1e-6f ? Vector3.right : away.normalized;
 			transform.rotation = Quaternion.FromToRotation(transform.up, away) * transform.rotation;
-			velocity = away * force * 0.02f;
-			angularVelocity = Vector3.Cross(Vector3.up, away) * 5f;
 		}
 	}
 
@@ -139,7 +119,6 @@ namespace UnityEngine
 			return list;
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit, distance); }
 
 		// the nearest box the ray enters (or starts in)
@@ -154,7 +133,6 @@ namespace UnityEngine
 				Vector3 min, max;
 				c.Box(out min, out max);
 				float near = 0, far = best;
-				int axis = -1;
 				bool miss = false;
 				for (int i = 0; i < 3 && !miss; i++)
 				{
@@ -169,7 +147,7 @@ namespace UnityEngine
 					}
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;
 					if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-					if (t1 > near) { near = t1; axis = i; }
+					if (t1 > near) near = t1;
 					far = Math.Min(far, t2);
 					miss = near > far;
 				}
@@ -178,13 +156,7 @@ namespace UnityEngine
 				found = true;
 				best = near;
 				hit.collider = c;
-				hit.distance = near;
 				hit.point = origin + direction * near;
-				Vector3 n = Vector3.zero;
-				if (axis == 0) n.x = -Math.Sign(direction.x);
-				if (axis == 1) n.y = -Math.Sign(direction.y);
-				if (axis == 2) n.z = -Math.Sign(direction.z);
-				hit.normal = n;
 			}
 			return found;
 		}

@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		public Transform parent
 		{
-			get { return m_parent; }
 			set
 			{
 				Vector3 p = position;
@@ -50,7 +49,6 @@ namespace UnityEngine
 		}
 
 
-		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
 		public Vector3 lossyScale { get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
@@ -67,9 +65,8 @@ namespace UnityEngine
 			set { m_localRotation = m_parent == null ? value.Normalised() : (Quaternion.Inverse(m_parent.rotation) * value.Normalised()).Normalised(); }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 eulerAngles { set { rotation = Quaternion.Euler(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
@@ -85,7 +82,6 @@ namespace UnityEngine
 
 		public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
 		public void LookAt(Vector3 target, Vector3 worldUp) { if (target != position) rotation = Quaternion.LookRotation(target - position, worldUp); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		public bool IsChildOf(Transform t) { return this == t || (m_parent != null && m_parent.IsChildOf(t)); }
 	}

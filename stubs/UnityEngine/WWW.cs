@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's WWW (not Unity itself): a real HTTP GET on a background task, through the proxy named by
-// http_proxy when it is set (HttpClient's default proxy reads http_proxy/https_proxy/no_proxy on Linux); loopback goes direct.
+// http_proxy when it is set (HttpClient's default proxy reads http_proxy/https_proxy/no_proxy on Linux).
 using System;
-using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -9,7 +8,7 @@ namespace UnityEngine
 {
 	public class WWW
 	{
-		private static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { Proxy = new DirectLoopback(HttpClient.DefaultProxy), UseProxy = true }) { Timeout = TimeSpan.FromSeconds(20) };
+		private static readonly HttpClient s_client = new HttpClient() { Timeout = TimeSpan.FromSeconds(20) };
 		internal const int FRAMES_TO_ANSWER = 30;	// a yielded WWW's page comes in a second of game time after it was asked for
 		internal readonly int m_frame = Engine.FrameCount;
 		private readonly Task m_task;
@@ -19,7 +18,6 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			this.url = url;
 			m_task = Task.Run(async () =>
 			{
 				try
@@ -39,22 +37,11 @@ namespace UnityEngine
 			});
 		}
 
-		public string url { get; private set; }
-		public bool isDone { get { return m_done; } }
 		public string text { get { return m_done ? m_text : string.Empty; } }
 		public string error { get { return m_done ? m_error : null; } }
 
 		// blocks until the request is over (host use, e.g. tests)
 		public bool Wait(int milliseconds) { return m_task.Wait(milliseconds) && m_done; }
-
-		private class DirectLoopback : IWebProxy
-		{
-			private readonly IWebProxy m_proxy;
-			public DirectLoopback(IWebProxy proxy) { m_proxy = proxy; }
-			public ICredentials Credentials { get { return m_proxy.Credentials; } set { m_proxy.Credentials = value; } }
-			public Uri GetProxy(Uri uri) { return m_proxy.GetProxy(uri); }
-			public bool IsBypassed(Uri uri) { return uri.IsLoopback || m_proxy.IsBypassed(uri); }
-		}
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? string.Empty).Replace("%20", "+"); }
 	}

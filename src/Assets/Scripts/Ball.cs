@@ -1,20 +1,19 @@
 using UnityEngine;
 
-public class Ball : Actor, IUnit
+public class Ball : Actor
 {
 	public const string NAME_BALL = "ball";
 	
 	public const int STATE_NULL = -1;
 	public const int STATE_FLY = 0;
 	
-	// Roll: a thrown ball leaves the hand at SPEED_THROW and gathers speed up to SPEED_ROLL;
-	// a ball born from another rolling ball (velocity) rolls at SPEED_ROLL from the start
+	// Roll: a thrown ball rolls at SPEED_THROW; a ball born from another rolling ball (velocity) at SPEED_ROLL
 	public const float SPEED_THROW = 20.0f;
 	public const float SPEED_ROLL = 35.0f;
-	public const float ACCELERATION = 50.0f;
 	
-	// The zombies start 50 units out: the run ends a little past that ring
-	public const float DISTANCE_END = 55.0f;
+	// The zombies start 50 units out, a wave's last row stands up to 15 behind its first and the ice pushes
+	// a wave back about 15 more: the run ends past the farthest a wave can stand
+	public const float DISTANCE_END = 85.0f;
 	
 	// Reach on the floor (a zombie's half width and the ball's) and the push that knocks down
 	public const float REACH = 2.0f;
@@ -291,11 +290,6 @@ public class Ball : Actor, IUnit
 			
 			Steer();
 			
-			if(m_speed < SPEED_ROLL)
-			{
-				m_speed = Mathf.Min(SPEED_ROLL, m_speed + ACCELERATION * Time.deltaTime);
-			}
-			
 			Vector3 position = Character.transform.position + m_direction * (m_speed * Time.deltaTime);
 			Global.SetPosition(Character.transform, new Vector3(position.x, m_positionY, position.z));
 			
@@ -315,53 +309,6 @@ public class Ball : Actor, IUnit
 		if(m_state == STATE_FLY)
 		{
 			UpdateShadow();
-		}
-	}
-	#endregion
-	
-	#region IUnit implementation
-	GameObject IUnit.Character
-	{
-		get
-		{
-			return Character;
-		}
-		set
-		{
-			Character = value;
-		}
-	}
-	int IUnit.Life
-	{
-		get
-		{
-			return Life;
-		}
-		set
-		{
-			Life = value;
-		}
-	}
-	int IUnit.State
-	{
-		get
-		{
-			return State;
-		}
-		set
-		{
-			State = value;
-		}
-	}
-	event DestroyFromListEventHandler IUnit.ObjectDestroyed
-	{
-		add
-		{
-			ObjectDestroyed += value;
-		}
-		remove
-		{
-			ObjectDestroyed -= value;
 		}
 	}
 	#endregion

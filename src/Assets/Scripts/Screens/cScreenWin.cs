@@ -4,7 +4,6 @@ public class cScreenWin : StateManager
 {
 	// State machine
 	public const int STATE_NULL = -1;
-	public const int STATE_LEAVING = 1;
 
 	// Rest
 	public GUISkin  m_background;
@@ -16,24 +15,15 @@ public class cScreenWin : StateManager
 		this.ChangeState(STATE_NULL);
 	}
 	
-	// Buttons wait for the end-of-level dialog, and answer once (the level is counted on leaving)
-	bool CanLeave()
-	{
-		if(WorldEngine.Instance.DialogEngine != null)return false;
-		return m_state != STATE_LEAVING;
-	}
-
 	void ExitToMenu()
 	{
-		if(!CanLeave())return;
-		ChangeState(STATE_LEAVING);
+		if(WorldEngine.Instance.DialogEngine != null)return;
 		WorldEngine.Instance.ExitToMenuAfterWin();
 	}
 
 	void NextScreen()
 	{
-		if(!CanLeave())return;
-		ChangeState(STATE_LEAVING);
+		if(WorldEngine.Instance.DialogEngine != null)return;
 		WorldEngine.Instance.CheckGameEnd();
 	}
 

@@ -11,10 +11,6 @@ public class StateManagerNoMono
 		{
 			return m_state;
 		}
-		set
-		{
-			ChangeState(value);
-		}
 	}
 	
 	public virtual void ChangeState(int newState)
