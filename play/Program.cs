@@ -99,7 +99,6 @@ public class Host
 	// A tap: reaches the GUI (pointer and button) and FingerGestures
 	public void Click(float _x, float _y)
 	{
-		Engine.PointerDown(_x, _y);
 		Engine.Tap(_x, _y);
 		FingerGestures fingers = Fingers();
 		if(fingers != null)
@@ -107,7 +106,6 @@ public class Host
 			fingers.FingerDown(Bottom(_x, _y));
 		}
 		Frames(1);
-		Engine.PointerUp(_x, _y);
 		if(fingers != null && fingers == Fingers())
 		{
 			fingers.FingerUp(Bottom(_x, _y));
@@ -118,7 +116,7 @@ public class Host
 	// Press at the first point (x, y pairs), move through the next ones over some frames each, release at the last
 	public void Drag(params float[] _points)
 	{
-		Engine.PointerDown(_points[0], _points[1]);
+		Engine.PointerMove(_points[0], _points[1]);
 		FingerGestures fingers = Fingers();
 		if(fingers != null)
 		{
@@ -141,7 +139,6 @@ public class Host
 			}
 		}
 		float xUp = _points[_points.Length - 2], yUp = _points[_points.Length - 1];
-		Engine.PointerUp(xUp, yUp);
 		if(fingers != null && fingers == Fingers())
 		{
 			fingers.FingerUp(Bottom(xUp, yUp));

@@ -6,15 +6,10 @@ using Xunit;
 // The balls with a power, each thrown at level 1's first wave (6 zombies of a heart) as a player does
 public class BallTests
 {
-	private static Enemy[] Zombies()
-	{
-		return Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().ToArray();
-	}
-
 	private static float Nearest()
 	{
 		Vector3 player = WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position;
-		return Zombies().Min(z => Global.DistanceXZ(z.Character.transform.position, player));
+		return ZombieTests.Zombies().Min(z => Global.DistanceXZ(z.Character.transform.position, player));
 	}
 
 	// A screen point (top-left pixels, above the throw area) where each zombie is seen
@@ -75,7 +70,7 @@ public class BallTests
 		JobTests.Wait(host, () => WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER, 300);
 		Game.Press(host, "NORMAL 15");
 		host.Drag(240, 700, 240, 300);
-		JobTests.Until(host, () => Zombies().Length < 6, 300);
+		JobTests.Until(host, () => ZombieTests.Zombies().Length < 6, 300);
 
 		// GUIDED: the drag picks the zombies it passes over, from the left of the wave to its right, and ends
 		// off the wave; the ball knocks them down

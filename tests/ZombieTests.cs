@@ -10,7 +10,7 @@ public class ZombieTests
 		get { return WorldEngine.Instance.MyGameBoard.EnemyManager; }
 	}
 
-	private static Enemy[] Zombies()
+	internal static Enemy[] Zombies()
 	{
 		return Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().ToArray();
 	}

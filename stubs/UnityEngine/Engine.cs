@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's player loop (not Unity itself): the host's machinery that runs the scripts' frames headless.
 // Host API (the fixed contract with play/ and tests/):
 //   RegisterScene(name, build), LoadScene(name), CurrentScene, Frame(), QuitRequested, MakePrefab(go), Reset(),
-//   PointerDown/PointerMove/PointerUp(x, y), Tap(x, y), Key(key), Type(text)   (GUI pixels, origin top-left),
+//   PointerMove(x, y), Tap(x, y), Key(key), Type(text)   (GUI pixels, origin top-left),
 //   Drawn (what the last frame's OnGUI drew), Output (where Debug.Log, ExternalEval and scene changes print).
 // Additions: FrameCount (frames run since Reset). Printed lines: "scene: NAME" on every LoadScene, "eval: SCRIPT" for
 //   Application.ExternalEval, "Error: " before Debug.LogError.
@@ -94,9 +94,7 @@ namespace UnityEngine
 			PlayerPrefs.Unload();
 		}
 
-		public static void PointerDown(float x, float y) { Input.PointerMove(x, y); }
 		public static void PointerMove(float x, float y) { Input.PointerMove(x, y); }
-		public static void PointerUp(float x, float y) { Input.PointerMove(x, y); }
 		public static void Key(KeyCode key) { Input.s_keysDown.Add(key); }
 		public static void Type(string text) { GUI.s_typed = text; }
 
