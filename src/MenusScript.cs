@@ -228,18 +228,19 @@ public class MenusScript : StateManager
 
 	public IEnumerator WaitGetScores()
 	{
-		yield return m_consultHighscoreURL;
+		WWW consultHighscoreURL = m_consultHighscoreURL;
+		yield return consultHighscoreURL;
 		
 		// check for errors
-		if (m_consultHighscoreURL.error != null)
+		if (consultHighscoreURL.error != null)
 		{
-			Debug.Log ("Error consulting: " + m_consultHighscoreURL.error);
+			Debug.Log ("Error consulting: " + consultHighscoreURL.error);
 		}
 		else
 		{
-			Debug.Log ("Finished consulting data::m_consultHighscoreURL.text=" + m_consultHighscoreURL.text);
+			Debug.Log ("Finished consulting data::m_consultHighscoreURL.text=" + consultHighscoreURL.text);
 
-			string[] package = m_consultHighscoreURL.text.Split('#');
+			string[] package = consultHighscoreURL.text.Split('#');
 
 			m_scores = new List<Score>();
 
@@ -257,7 +258,8 @@ public class MenusScript : StateManager
 			m_slotsHighscores = new SlotsHighscores((Screen.width - widthHighscoreTable)/2, 2*Screen.height / 10, widthHighscoreTable, heightSlotHighscores, 6* heightSlotHighscores, m_scores);
 		}
 
-		m_iterator = 100;
+		if(m_state == STATE_MENU_HIGHSCORES)
+			m_iterator = 100;
 	}
 
 
@@ -462,7 +464,7 @@ public class MenusScript : StateManager
 			GUI.skin = m_skinLargeButton;
 			int size = Screen.height/20;
 			
-			FontsBitmaps.TexturedGUILabel(new Rect(0, Screen.height - m_heightTextTiny - size - 5, Screen.width, m_sizeTextTiny), "AVAILABLE ON:",Font1, m_sizeTextTiny);
+			FontsBitmaps.TexturedGUILabel(new Rect(0, Screen.height - m_heightTextTiny - size - 5, Screen.width, m_heightTextTiny), "AVAILABLE ON:",Font1, m_sizeTextTiny);
 			
 			left = size + 5;
 			posX = (Screen.width  - 4 * left)/2;

@@ -599,7 +599,7 @@ public class cInterface : StateManager
 		}
 		else
 		{
-			int normalMoney = (int)(m_fixMoney + m_extraMoney * (m_timeMoneyAnim - (m_timeMoneyAnim - m_timeAcum)));
+			int normalMoney = (int)(m_fixMoney + m_extraMoney * (m_timeAcum / m_timeMoneyAnim));
 			FontsBitmaps.TexturedGUILabel(new Rect(m_sizeAreaInfo, marginScoreY, Screen.width - m_sizeAreaInfo - m_sizeRadar, 10), normalMoney+"$", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
 			
 			m_timeAcum += Time.deltaTime;

@@ -9,6 +9,7 @@
 //                                whose tutorial can't be skipped the first time)
 //   Game.Skip(host)              skips the dialog shown over the game, if any
 //   Game.Press(host, label)      clicks the button drawn with that label (fails the test if there is none)
+//   Game.Tap(host, label)        the same, as a quick tap of three frames
 //   Game.Shows(host, text)       whether the last frame drew that text (or a button with that label)
 using System;
 using System.IO;
@@ -68,10 +69,24 @@ public static class Game
 
 	public static void Press(Host _host, string _label)
 	{
+		Vector2 at = Button(_host, _label);
+		_host.Click(at.x, at.y);
+	}
+
+	// A quick player's tap on the button: three frames, not a click's eleven
+	public static void Tap(Host _host, string _label)
+	{
+		Vector2 at = Button(_host, _label);
+		UnityEngine.Engine.Tap(at.x, at.y);
+		_host.Frames(3);
+	}
+
+	private static Vector2 Button(Host _host, string _label)
+	{
 		string line = _host.ScreenLines().FirstOrDefault(l => l.StartsWith("button \"" + _label + "\""));
 		Assert.True(line != null, "no button " + _label + " in:\n" + string.Join("\n", _host.ScreenLines()));
 		string[] words = line.Substring(line.IndexOf(" click ") + 7).Split(' ');
-		_host.Click(float.Parse(words[0]), float.Parse(words[1]));
+		return new Vector2(float.Parse(words[0]), float.Parse(words[1]));
 	}
 
 	public static bool Shows(Host _host, string _text)

@@ -77,7 +77,7 @@ public class JobTests
 		Until(_host, () => Game.Shows(_host, _text));
 	}
 
-	private static List<string> Log()
+	internal static List<string> Log()
 	{
 		List<string> log = new List<string>();
 		Engine.Output = log.Add;
@@ -183,7 +183,8 @@ public class JobTests
 		Assert.Equal(1, Global.Level);
 	}
 
-	// Job 6: the highscores table fetched from the server, scrolled by its arrows and a drag; no server, no table
+	// Job 6: the highscores table fetched from the server, scrolled by its arrows and a drag; no server, no table;
+	// left before the answer, a game still loads
 	[Fact]
 	public void HighscoresShowTheServersTableAndScroll()
 	{
@@ -198,6 +199,12 @@ public class JobTests
 			Assert.NotEqual(top, host.ScreenLines().FirstOrDefault(l => l.StartsWith("text \"1. P1\"")));
 			host.Drag(240, 550, 240, 250);
 			Until(host, () => Game.Shows(host, "9. P9"), 120);
+			// dragged back a little, the down arrow goes to the end of the table and no further
+			string last = host.ScreenLines().First(l => l.StartsWith("text \"9. P9\""));
+			host.Drag(240, 300, 240, 350);
+			Game.Press(host, "[m_arrowDown]");
+			Assert.Equal(last, host.ScreenLines().First(l => l.StartsWith("text \"9. P9\"")));
+			Assert.False(Game.Shows(host, "[m_arrowDown]"));
 		});
 		List<string> log = Log();
 		Game.Press(host, "BACK");
@@ -206,6 +213,13 @@ public class JobTests
 		Engine.Output = Console.WriteLine;
 		host.Frames(5);
 		Assert.False(Game.Shows(host, "1. P1"));
+		// left before its answer came (in a second) and a game started: the answer that comes while it loads doesn't stop it
+		Game.Press(host, "BACK");
+		Game.Tap(host, "HIGHSCORES");
+		Game.Tap(host, "BACK");
+		Game.Tap(host, "PLAY");
+		Game.Tap(host, "SURVIVAL");
+		Until(host, () => Engine.CurrentScene == "Engine" && State == WorldEngine.STATE_UPGRADE);
 	}
 
 	// Job 7: the credits' four entries open their pages

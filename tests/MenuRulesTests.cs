@@ -22,13 +22,16 @@ public class MenuRulesTests
 		Assert.False(host.Finished);
 	}
 
-	// The shop's BACK opens the menu at the map; BACK there goes to the main menu, where Escape asks EXIT? (not the map)
+	// The shop's BACK opens the menu at the map (the game scene let go whole); BACK there goes to the main menu, where Escape asks EXIT? (not the map)
 	[Fact]
 	public void BackFromTheMapToTheMainMenuKeepsNoPageUnderIt()
 	{
 		Host host = Game.Story(1, "tutorialShop", 1);
+		System.Collections.Generic.List<string> log = JobTests.Log();
 		Game.Press(host, "BACK");
 		JobTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "RIVERSIDE"));
+		Engine.Output = System.Console.WriteLine;
+		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
 		Game.Press(host, "BACK");
 		Assert.True(OnMain(host));
 		host.Run("key escape");

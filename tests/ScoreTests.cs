@@ -23,6 +23,34 @@ public class ScoreTests
 		Assert.Equal(5000 - 600 + 10 * 50 + 2 * 50, Global.Money);
 	}
 
+	// Survival's MICRO STRIKE prize (a normal ball or a big one): a tap while the big one stands in the reel's window
+	// (at the slot area's top, y 240, plus the picture's margin of 4) gives it, and a tap after that changes nothing
+	[Fact]
+	public void APrizeStoppedByATapGivesTheBallInItsWindowOnce()
+	{
+		Host host = Game.Survival();
+		Game.Skip(host);
+		Game.Play(host);
+		cInterface face = WorldEngine.Instance.MyInterface;
+		for(int i = 0; i < 5; i++)
+		{
+			face.AddEnemyKnocked(50, 7, 100);
+		}
+		face.ReportFinalScore(5, 50, 7);
+		JobTests.Until(host, () =>
+		{
+			string big = host.ScreenLines().FirstOrDefault(l => l.StartsWith("picture m_ballsTextures_2 "));
+			return big != null && host.ScreenLines().Any(l => l.StartsWith("text \"PRESS FOR PRIZE"))
+				&& System.Math.Abs(int.Parse(big.Split('(')[1].Split(',', ' ')[1]) - 244) < 25;
+		});
+		int balls = BallManager.Instance.AmountBalls[BallManager.BALL_BIG];
+		host.Click(240, 300);
+		Assert.True(Game.Shows(host, "BALL BIG"));
+		host.Click(240, 300);
+		Assert.True(Game.Shows(host, "BALL BIG"));
+		Assert.Equal(balls + 1, BallManager.Instance.AmountBalls[BallManager.BALL_BIG]);
+	}
+
 	[Theory]
 	[InlineData(5, 5, "MICRO STRIKE X1", 1, 0)]
 	[InlineData(6, 6, "MINI STRIKE X2", 1, 0)]

@@ -60,6 +60,18 @@ public class ZombieTests
 	}
 
 	[Fact]
+	public void NoBallIsThrownWithoutBallsLeft()
+	{
+		Host host = Running();
+		BallManager.Instance.AmountBalls[BallManager.BALL_NORMAL] = 0;
+		JobTests.Face(host);
+		host.Drag(240, 700, 240, 300);
+		host.Frames(30);
+		Assert.Null(WorldEngine.Instance.MyGameBoard.MyBall);
+		Assert.Equal(Player.STATE_IDLE, WorldEngine.Instance.MyGameBoard.MyPlayer.State);
+	}
+
+	[Fact]
 	public void AWaveKilledEndsItsPatternAndTheLastOneWins()
 	{
 		Host host = Running();

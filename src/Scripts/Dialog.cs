@@ -608,7 +608,7 @@ public class Dialog : StateManager
 				{
 					IncreaseDialog();
 				}
-				if(m_dialogs[m_counter].Action.Length > 0)
+				if(m_counter < m_dialogs.Count && m_dialogs[m_counter].Action.Length > 0)
 				{
 					m_action=m_dialogs[m_counter].Action;	
 					m_iteratorAction = 0;
@@ -717,7 +717,7 @@ public class Dialog : StateManager
 			
 			Rect position=new Rect(m_xIni+m_heightDialog, m_yIni+WorldEngine.Instance.HeightTextMicro/2, m_widthDialog-2*m_heightDialog, m_heightDialog);
 			FontsBitmaps.TexturedGUITextArea (position, m_text, WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextMicro, 1, Color.yellow);
-			if(m_dialogs[m_counter].Buttons && m_action == null)
+			if(m_counter < m_dialogs.Count && m_dialogs[m_counter].Buttons && m_action == null)
 			{
 				RenderButtons();
 			}

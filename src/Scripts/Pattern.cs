@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class Pattern : StateManager
 {
@@ -90,7 +91,7 @@ public class Pattern : StateManager
             case PATTERN_TRIANGLE:
                 break;
             case PATTERN_SQUARE:
-                m_squareSize = int.Parse(m_extraParams[0]);
+                int.TryParse(m_extraParams[0], out m_squareSize);
                 _index++;
                 if (m_squareSize == 0)
                 {
@@ -108,7 +109,7 @@ public class Pattern : StateManager
             case MOVEMENT_THRILLER:
                 if (_index < m_extraParams.Length)
                 {
-                    m_distanceLimitMovement = float.Parse(m_extraParams[_index]);
+                    m_distanceLimitMovement = float.Parse(m_extraParams[_index], CultureInfo.InvariantCulture);
                     _index++;
                 }
                 else

@@ -43,12 +43,12 @@ public class EnemyManager : StateManagerNoMono{
     m_anglesSurvivors = new List<float>();
 
     float angle = (45 * 0) * Mathf.Deg2Rad;
-    for(; angle < Mathf.PI * 2.0f - Mathf.PI / 4.0f; angle += 45 * Mathf.Deg2Rad){
+    for(; angle < Mathf.PI * 2.0f - Mathf.PI / 8.0f; angle += 45 * Mathf.Deg2Rad){
       m_anglesZombies.Add(angle);
     }
 
     angle = ((45 * 0) + 22.5f) * Mathf.Deg2Rad;
-    for(; angle < Mathf.PI * 2.0f - Mathf.PI / 4.0f; angle += 45 * Mathf.Deg2Rad){
+    for(; angle < Mathf.PI * 2.0f; angle += 45 * Mathf.Deg2Rad){
       m_anglesSurvivors.Add(angle);
     }
 
@@ -102,6 +102,7 @@ public class EnemyManager : StateManagerNoMono{
       int id1 = -1;
       for(int i = 0; i < m_anglesZombies.Count; i++){
         float dif = Mathf.Abs(_fangle - m_anglesZombies[i]);
+        dif = Mathf.Min(dif, Mathf.PI * 2.0f - dif);
         if(dif < mindif){
           mindif = dif;
           id1 = i;
@@ -275,6 +276,7 @@ public class EnemyManager : StateManagerNoMono{
       int id1 = -1;
       for(int i = 0; i < m_anglesSurvivors.Count; i++){
         float dif = Mathf.Abs(_fangle - m_anglesSurvivors[i]);
+        dif = Mathf.Min(dif, Mathf.PI * 2.0f - dif);
         if(dif < mindif){
           mindif = dif;
           id1 = i;

@@ -505,7 +505,7 @@ public class Enemy : Actor, IUnit
 						EnemyFinishedThrow(this, true);
 				}
 				
-				GameObject.Instantiate(WorldEngine.Instance.explodeEnemy, Character.transform.position, new Quaternion(0,0,0,0));
+				GameObject.Instantiate(WorldEngine.Instance.explodeEnemy, Character.transform.position, Quaternion.identity);
 				
 				if(m_cubeTarget != null)
 				{

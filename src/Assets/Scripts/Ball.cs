@@ -197,7 +197,7 @@ public class Ball : Actor
 	{
 		if(_fx != null)
 		{
-			GameObject.Instantiate(_fx, Character.transform.position, new Quaternion(0,0,0,0));
+			GameObject.Instantiate(_fx, Character.transform.position, Quaternion.identity);
 		}
 	}
 	#endregion

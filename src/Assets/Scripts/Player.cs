@@ -111,8 +111,8 @@ public class Player : Actor, IUnit{
 	public void ShootControlled(Vector3 _target,int _type){
 		if(m_state==STATE_IDLE){		
 			int iAmount = BallManager.Instance.AmountBalls[_type];
-			ChangeState(STATE_THROWING);
 			if (iAmount > 0){				
+				ChangeState(STATE_THROWING);
 				BallManager.Instance.AmountBalls[_type] = iAmount - 1;
 				if ((iAmount - 1) <= 0){
 					WorldEngine.Instance.BallSelected = 0;

@@ -78,7 +78,7 @@ public class SlotsPrize : StateManagerNoMono
 
 	public void OnFingerDown(Vector2 position)
 	{
-		if(m_slotsArea.Contains(position))
+		if(m_state == STATE_RUN && m_slotsArea.Contains(position))
 		{
 			int X = (int)(position.x - (float)m_xIni);
 			int Y = (int)(position.y - m_yIni);
@@ -164,14 +164,14 @@ public class SlotsPrize : StateManagerNoMono
 				else
 				{
 					GUI.Button(slot,string.Empty);
-					GUI.DrawTexture(new Rect(4, auxY+4, m_widthSlot - 8, m_heightSlot - 8), m_interface.m_ballsTextures[0]);
+					GUI.DrawTexture(new Rect(4, auxY+4, m_widthSlot - 8, m_heightSlot - 8), m_interface.m_ballsTextures[GetFirstNumberBall()]);
 					auxY += m_heightSlot;
 					
-					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(0), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
-					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[0].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
-					selectedposicion = 0;
+					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(GetFirstNumberBall()), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[GetFirstNumberBall()].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+					selectedposicion = GetFirstNumberBall();
 				}
-				if(Mathf.Abs(m_viewArea.y + (m_widthSlot / 2) - auxY) < m_widthSlot)
+				if((i >= 7 || m_amountBalls[i] > 0) && Mathf.Abs(m_viewArea.y + (m_widthSlot / 2) - auxY) < m_widthSlot)
 				{
 					m_selectedThing = selectedposicion;
 				}

@@ -69,7 +69,7 @@ public class Survivor : Actor, IUnit{
 		
 		if(m_nameObjectCollided == Player.NAME_PLAYER){
 			WorldEngine.Instance.PlaySoundFxSurvivor();
-			Instantiate(WorldEngine.Instance.survivorExplosionFX,m_character.transform.position, new Quaternion(0,0,0,0));
+			Instantiate(WorldEngine.Instance.survivorExplosionFX,m_character.transform.position, Quaternion.identity);
 			WorldEngine.Instance.MyInterface.AddSurvivor(m_money);
 			ChangeState(STATE_NULL);
 		}

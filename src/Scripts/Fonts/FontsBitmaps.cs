@@ -26,7 +26,7 @@ public class FontsBitmaps
 				{
 					 l = FontsBitmaps.TexturedGUILabelSize(auxString + words[index] + " ", f, scale);
 		
-					 if (l < r1.width)
+					 if (l < r1.width || auxString.Length == 0)
 					 {
 						auxString = auxString + words[index] + " ";
 						index ++;
@@ -56,6 +56,7 @@ public class FontsBitmaps
 			tBackground.SetPixel(0, 0, _color);
 			tBackground.Apply();
 			GUI.DrawTexture(r1, tBackground);
+			UnityEngine.Object.Destroy(tBackground);
 		}
 		
 		if(f.material.mainTexture)

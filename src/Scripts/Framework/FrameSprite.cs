@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class FrameSprite : StateManager {
 	
@@ -39,7 +40,7 @@ public class FrameSprite : StateManager {
 		for(int i=0;i<animations.Length;i++)
 		{
 			string[] s = animations[i].Split(',');
-			m_animations[i] = new Vector3(int.Parse(s[0]), int.Parse(s[1]), float.Parse(s[2]));
+			m_animations[i] = new Vector3(int.Parse(s[0]), int.Parse(s[1]), float.Parse(s[2], CultureInfo.InvariantCulture));
 		}
 	}
 	
@@ -101,7 +102,7 @@ public class FrameSprite : StateManager {
 			m_currentFrame++;
 			if (m_currentFrame > m_lastFrame)
 			{
-				m_currentFrame = m_firstFrame;
+				m_currentFrame = m_loop ? m_firstFrame : m_lastFrame;
 			}
 		}
 		
@@ -121,8 +122,8 @@ public class FrameSprite : StateManager {
 		case ALIGN_TOP_LEFT:
 			GUI.DrawTexture(
 			new Rect(
-				_x + _shiftX,
-				_y + (m_flipped ? width : 0) + _shiftY, 
+				_x + (m_flipped ? width : 0) + _shiftX,
+				_y + _shiftY, 
 				m_flipped ? -width : width,
 				height
 			), 

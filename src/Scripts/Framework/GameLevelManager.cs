@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using System.Xml;
+using System.Globalization;
 
 public class GameLevelManager : StateManager 
 {
@@ -140,7 +141,7 @@ public class GameLevelManager : StateManager
 			if ((i == Global.Level) || ((i + 1) == zombies.Count))
 			{
 				m_unitsGenerationZombies = int.Parse(node.Attributes["units"].Value);
-				m_timeoutGenerationZombies = float.Parse(node.Attributes["timeout"].Value);
+				m_timeoutGenerationZombies = float.Parse(node.Attributes["timeout"].Value, CultureInfo.InvariantCulture);
 				XmlNodeList subZombies = node.ChildNodes;
 				foreach(XmlNode subNode in subZombies)
 				{
@@ -161,7 +162,7 @@ public class GameLevelManager : StateManager
 			if ((i == Global.Level) || ((i + 1) == survivors.Count))
 			{
 				m_unitsGenerationSurvivors = int.Parse(node.Attributes["units"].Value);
-				m_timeoutGenerationSurvivors = float.Parse(node.Attributes["timeout"].Value);
+				m_timeoutGenerationSurvivors = float.Parse(node.Attributes["timeout"].Value, CultureInfo.InvariantCulture);
 				XmlNodeList subSurvivors = node.ChildNodes;
 				foreach(XmlNode subNode in subSurvivors)
 				{

@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 // A zombie wave of a level's data: read from a <zombie> node, handed by GameLevelManager to EnemyManager.AddPattern.
 public class Zombie
@@ -22,11 +23,11 @@ public class Zombie
 		Extra = (dataXML.Attributes["extra"] != null) ? dataXML.Attributes["extra"].Value : string.Empty;
 		Movement = int.Parse(dataXML.Attributes["movement"].Value);
 		Number = int.Parse(dataXML.Attributes["number"].Value);
-		Distance = float.Parse(dataXML.Attributes["distance"].Value);
+		Distance = float.Parse(dataXML.Attributes["distance"].Value, CultureInfo.InvariantCulture);
 		Life = (dataXML.Attributes["life"] != null) ? int.Parse(dataXML.Attributes["life"].Value) : -1;
-		Speed = (dataXML.Attributes["speed"] != null) ? float.Parse(dataXML.Attributes["speed"].Value) : -1.0f;
-		Angle = (dataXML.Attributes["angle"] != null) ? float.Parse(dataXML.Attributes["angle"].Value) : -1.0f;
+		Speed = (dataXML.Attributes["speed"] != null) ? float.Parse(dataXML.Attributes["speed"].Value, CultureInfo.InvariantCulture) : -1.0f;
+		Angle = (dataXML.Attributes["angle"] != null) ? float.Parse(dataXML.Attributes["angle"].Value, CultureInfo.InvariantCulture) : -1.0f;
 		Money = int.Parse(dataXML.Attributes["money"].Value);
-		Timeout = float.Parse(dataXML.Attributes["timeout"].Value);
+		Timeout = float.Parse(dataXML.Attributes["timeout"].Value, CultureInfo.InvariantCulture);
 	}
 }

@@ -52,8 +52,8 @@ public class cScreenGameEnd : StateManager
         Rect rRight = new Rect(Screen.width - widthButton - 5, Screen.height - heightButton - 5, widthButton, heightButton);
         if(GUI.Button(rRight, string.Empty))
         {
-            Global.AskToGoToMenuState = 8;
             WorldEngine.Instance.ExitToMenu();
+            Global.AskToGoToMenuState = 8;
         }
         FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall) / 2, rRight.width, rRight.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
     }

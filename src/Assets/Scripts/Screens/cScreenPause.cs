@@ -24,14 +24,13 @@ public class cScreenPause : StateManager
 	// Use this for initialization
 	public cScreenPause() 
 	{
-        m_heightTitle = 2 * Screen.height / 3;
-        m_yIni = (Screen.height - m_heightTitle) / 2;
-
 		this.ChangeState(STATE_LOAD);
 	}
 	
 	void Start () 
 	{
+        m_heightTitle = 2 * Screen.height / 3;
+        m_yIni = (Screen.height - m_heightTitle) / 2;
 	}
 
     void Destroy()

@@ -22,14 +22,13 @@ public class cScreenPresentation : StateManager
 	// Use this for initialization
 	public cScreenPresentation() 
 	{
-        m_heightTitle = Screen.height / 6;
-        m_yIni = (int)((Screen.height - 2.5f*m_heightTitle) / 2);
-
 		this.ChangeState(STATE_LOAD);
 	}
 	
 	public void Start () 
 	{
+        m_heightTitle = Screen.height / 6;
+        m_yIni = (int)((Screen.height - 2.5f*m_heightTitle) / 2);
 	}
 
     void Destroy()

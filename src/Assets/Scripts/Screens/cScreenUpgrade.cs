@@ -105,6 +105,7 @@ public class cScreenUpgrade : StateManager
 		int xDescriptionSlot = xIniSlot + slotHeight + 6;
 		for(int z = 0; z < 7; ++z)
 		{
+			GUI.skin = m_skinEmpty;
 			Rect rImage = new Rect(xIniSlot+3,slotY + 3, slotHeight - 6, slotHeight - 6);
 			Rect rDescription = new Rect(xDescriptionSlot-6,rImage.y, rShop.width - 12 - slotHeight, rImage.height);
 			GUI.DrawTexture(rDescription, m_backgroundDescription);

@@ -595,7 +595,7 @@ public class WorldEngine : StateManager
 		int minutes = (int)Math.Floor( (double)( totalSeconds / 60 ) );
 		int seconds = totalSeconds - (minutes * 60);
 		
-		string ret_min = "0" + minutes ;
+		string ret_min = ( minutes < 10 ? "0" : string.Empty ) + minutes ;
 		string ret_seg;
 		if( seconds < 10 )
 		{
@@ -1102,8 +1102,8 @@ public class WorldEngine : StateManager
 		}
 		else
 		{
-    		Global.AskToGoToMenuState = MenusScript.STATE_MAIN_CREDITS;
 	    	ExitToMenu();
+    		Global.AskToGoToMenuState = MenusScript.STATE_MAIN_CREDITS;
 		}
     }
     ///////////////////////////////////////////////////////////////////////////
@@ -1383,7 +1383,10 @@ public class WorldEngine : StateManager
 	private void ReleaseMemory()
 	{
 		m_gameboard.Destroy();
-		m_linterface.Destroy();
+		if( m_linterface != null )
+		{
+			m_linterface.Destroy();
+		}
 		GameLevelManager.Instance.Destroy();
 		BallManager.Instance.Destroy();
 		BasicController.Instance.Destroy();
@@ -1411,6 +1414,11 @@ public class WorldEngine : StateManager
 		if( m_screenGameEnd != null )
 		{
 			DestroyObject( m_screenGameEnd );
+		}
+
+		if( m_screenUpgrade != null )
+		{
+			DestroyObject( m_screenUpgrade );
 		}
 
 		GameObject fingerGestures = GameObject.FindGameObjectWithTag( "FingerGesturesTag" );

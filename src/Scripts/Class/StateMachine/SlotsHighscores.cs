@@ -179,7 +179,7 @@ public class SlotsHighscores : StateManager
 			
 			if (GUI.Button (arrow_up, string.Empty))
 			{
-				m_viewArea.y -= m_heightSlot ;
+				m_viewArea.y = Mathf.Max (m_viewArea.y - m_heightSlot, 0) ;
 			}
 			GUI.DrawTexture (arrow_up, MenusScript.Instance.m_arrowUp) ;
 		}
@@ -188,7 +188,7 @@ public class SlotsHighscores : StateManager
 			Rect arrow_down = new Rect (m_xIni + (m_widthSlot-arrow_width)/2, m_yIni+m_totalHeight, arrow_width, m_heightArrow) ;
 			if (GUI.Button (arrow_down, string.Empty))
 			{
-				m_viewArea.y += m_heightSlot ;
+				m_viewArea.y = Mathf.Min (m_viewArea.y + m_heightSlot, m_itemsHeight-m_totalHeight) ;
 			}
 			GUI.DrawTexture (arrow_down, MenusScript.Instance.m_arrowDown) ;
 		}

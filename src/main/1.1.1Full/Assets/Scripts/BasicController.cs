@@ -38,6 +38,7 @@ public class BasicController : StateManager
 	// Event
 	public void DispatchBasicEvent(string _nameEvent, params object[] _list)
 	{
-		BasicEvent(_nameEvent, _list);
+		if(BasicEvent != null)
+			BasicEvent(_nameEvent, _list);
 	}
 }
