@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -27,10 +29,10 @@ public class MenuRulesTests
 	public void BackFromTheMapToTheMainMenuKeepsNoPageUnderIt()
 	{
 		Host host = Game.Story(1, "tutorialShop", 1);
-		System.Collections.Generic.List<string> log = JobTests.Log();
+		List<string> log = JobTests.Log();
 		Game.Press(host, "BACK");
 		JobTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "RIVERSIDE"));
-		Engine.Output = System.Console.WriteLine;
+		Engine.Output = Console.WriteLine;
 		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
 		Game.Press(host, "BACK");
 		Assert.True(OnMain(host));

@@ -163,13 +163,14 @@ public class SlotsPrize : StateManagerNoMono
 				}
 				else
 				{
+					int firstBall = GetFirstNumberBall();
 					GUI.Button(slot,string.Empty);
-					GUI.DrawTexture(new Rect(4, auxY+4, m_widthSlot - 8, m_heightSlot - 8), m_interface.m_ballsTextures[GetFirstNumberBall()]);
+					GUI.DrawTexture(new Rect(4, auxY+4, m_widthSlot - 8, m_heightSlot - 8), m_interface.m_ballsTextures[firstBall]);
 					auxY += m_heightSlot;
 					
-					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(GetFirstNumberBall()), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
-					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[GetFirstNumberBall()].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
-					selectedposicion = GetFirstNumberBall();
+					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(firstBall), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[firstBall].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+					selectedposicion = firstBall;
 				}
 				if((i >= 7 || m_amountBalls[i] > 0) && Mathf.Abs(m_viewArea.y + (m_widthSlot / 2) - auxY) < m_widthSlot)
 				{
