@@ -433,33 +433,45 @@ public class JobTests
 		});
 	}
 
-	// Job 15: survival: 5000$, nuclear balls clear its first level: "LEVEL 2" and the next begins
+	// Job 15: survival: 5000$, nuclear balls clear its first level: "LEVEL 2" and the next begins.
+	// Waves may come from two sides at once and win now and then: that run is lost, and the level is played again
 	[Fact]
 	public void SurvivalMovesOnWhenALevelIsCleared()
 	{
-		Host host = Game.Survival();
-		Game.Skip(host);
-		Assert.True(Game.Shows(host, "MONEY 5000$"));
-		for(int i = 0; i < 8; i++)
-		{
-			Game.Press(host, "[m_ballsTextures_6]");
-		}
-		Game.Play(host);
+		Host host = null;
 		bool cleared = false;
-		for(int i = 0; i < 20 && !cleared; i++)
+		for(int run = 0; run < 3 && !cleared; run++)
 		{
-			Face(host);
-			string nuclear = host.ScreenLines().FirstOrDefault(l => l.StartsWith("button \"NUCLEAR"));
-			if(nuclear != null)
-			{
-				Game.Press(host, nuclear.Split('"')[1]);
-			}
-			ThrowAndPress(host);
-			cleared = Wait(host, () => Game.Shows(host, "LEVEL 2"), 200);
+			host = Game.Survival();
+			cleared = ClearSurvivalLevel(host);
 		}
 		Assert.True(cleared);
 		Assert.Equal(1, Global.Level);
 		Until(host, () => State == WorldEngine.STATE_RUN && WorldEngine.Instance.MyGameBoard.EnemyManager.Patterns.Count > 0);
+	}
+
+	private static bool ClearSurvivalLevel(Host _host)
+	{
+		Game.Skip(_host);
+		Assert.True(Game.Shows(_host, "MONEY 5000$"));
+		for(int i = 0; i < 8; i++)
+		{
+			Game.Press(_host, "[m_ballsTextures_6]");
+		}
+		Game.Play(_host);
+		bool cleared = false;
+		for(int i = 0; i < 20 && !cleared && State != WorldEngine.STATE_LOSE; i++)
+		{
+			Face(_host);
+			string nuclear = _host.ScreenLines().FirstOrDefault(l => l.StartsWith("button \"NUCLEAR"));
+			if(nuclear != null)
+			{
+				Game.Press(_host, nuclear.Split('"')[1]);
+			}
+			ThrowAndPress(_host);
+			cleared = Wait(_host, () => Game.Shows(_host, "LEVEL 2"), 200);
+		}
+		return cleared;
 	}
 
 	// Job 16: progress kept: the tutorial level won and left, the next run continues at the next level's shop;
