@@ -32,11 +32,12 @@ public class DialogTests
 	}
 
 	[Fact]
-	public void AWordWiderThanTheBoxGetsALineOfItsOwn()
+	public async Task AWordWiderThanTheBoxGetsALineOfItsOwn()
 	{
 		string word = new string('W', 60);
 		Host host = Begin(string.Format(LINE, 0, "A " + word + " came."));
-		Assert.True(Task.Run(() => JobTests.Wait(host, () => Game.Shows(host, word), 90)).Wait(30000), "the dialog hung");
-		Assert.True(Game.Shows(host, "A") && Game.Shows(host, "CAME."));
+		Task<bool> drawn = Task.Run(() => JobTests.Wait(host, () => Game.Shows(host, word), 90));
+		Assert.True(await Task.WhenAny(drawn, Task.Delay(30000)) == drawn, "the dialog hung");
+		Assert.True(await drawn && Game.Shows(host, "A") && Game.Shows(host, "CAME."));
 	}
 }
