@@ -336,10 +336,10 @@ public class MenusScript : StateManager
 		height = Screen.height/10;
 		
 		//check to turn to menustate
-		if(Global.AskToGoToMenuState != -1)
+		if(Global.AskToGoToMenuState != STATE_NULL)
 		{
 			ChangeState(Global.AskToGoToMenuState);
-			Global.AskToGoToMenuState = -1;
+			Global.AskToGoToMenuState = STATE_NULL;
 		}
 
 		Logic();		
@@ -496,7 +496,7 @@ public class MenusScript : StateManager
 			
 			
 			//Version info
-			FontsBitmaps.TexturedGUILabel(new Rect(0, 5, Screen.width, m_heightTextTiny), "version 1.3".ToUpper(), Font1, m_sizeTextTiny, 2);
+			FontsBitmaps.TexturedGUILabel(new Rect(0, 5, Screen.width, m_heightTextTiny), "version 1.3".ToUpper(), Font1, m_sizeTextTiny, FontsBitmaps.ALIGN_RIGHT);
 			
 			break;
 			
@@ -512,7 +512,7 @@ public class MenusScript : StateManager
 			posY = Screen.height/4;
 			if(GUI.Button(new Rect(posX, posY, width, height), string.Empty)) 
 			{
-				if(Global.Level == 0)
+				if(Global.Level == Global.LEVEL_TUTORIAL)
 				{
 					//0- management memory of past levels
 					BallManager.Instance.Delete();
@@ -527,7 +527,7 @@ public class MenusScript : StateManager
 			posY += height + height/5;
 			if(GUI.Button(new Rect(posX, posY, width, height), string.Empty)) 		
 			{	
-				Global.GameMode = 1;
+				Global.GameMode = Global.GAME_MODE_SURVIVAL;
 				ChangeState(STATE_LOADING_GAME);
 			}			
 			FontsBitmaps.TexturedGUILabel(new Rect(posX, posY + (height - m_heightTextSmall)/2, width, height), "SURVIVAL", Font1, m_sizeTextSmall);
@@ -607,7 +607,7 @@ public class MenusScript : StateManager
 			
 			if(GUI.Button(new Rect(posX, posY, width, height-5), string.Empty)) 
 			{
-				Global.GameMode = 0;				
+				Global.GameMode = Global.GAME_MODE_3_STRIKES;				
 				ChangeState(STATE_LOADING_GAME);
 			}
 			
@@ -628,7 +628,7 @@ public class MenusScript : StateManager
 			posY = Screen.height - height - 5;
 			if(GUI.Button(new Rect(posX, posY, width, height), string.Empty)) 
 			{
-				Global.GameMode = 1;
+				Global.GameMode = Global.GAME_MODE_SURVIVAL;
 				ChangeState(STATE_LOADING_GAME);
 			}		
 			FontsBitmaps.TexturedGUILabel(new Rect(posX, posY + (height - m_heightText)/2, width, height), "PLAY", Font1, m_sizeText);
@@ -694,8 +694,8 @@ public class MenusScript : StateManager
 			{
 				Application.ExternalEval("window.open('http://www.studio.example','_blank')");
 			}
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "DESIGN AND CODE", FontWhite, m_sizeTextTiny, 1);
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "ALEX MORGAN", FontWhite, m_sizeTextSmall, 1);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "DESIGN AND CODE", FontWhite, m_sizeTextTiny, FontsBitmaps.ALIGN_LEFT);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "ALEX MORGAN", FontWhite, m_sizeTextSmall, FontsBitmaps.ALIGN_LEFT);
 			posY += height + 5;
 			
 			if(GUI.Button(new Rect(posX, posY, width, height), string.Empty)) 
@@ -703,24 +703,24 @@ public class MenusScript : StateManager
 				Application.ExternalEval("window.open('http://www.illustrator.example','_blank')");
 			}
 			
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "ILLUSTRATOR", FontWhite, m_sizeTextTiny, 1);
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "SAM TAYLOR", FontWhite, m_sizeTextSmall, 1);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "ILLUSTRATOR", FontWhite, m_sizeTextTiny, FontsBitmaps.ALIGN_LEFT);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "SAM TAYLOR", FontWhite, m_sizeTextSmall, FontsBitmaps.ALIGN_LEFT);
 			posY += height + 5;
 			
 			if(GUI.Button(new Rect(posX, posY, width, height), string.Empty)) 
 			{
 				Application.ExternalEval("window.open('http://www.artist3d.example','_blank')");
 			}
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "ARTIST 3D", FontWhite, m_sizeTextTiny, 1);
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "CHRIS BAKER", FontWhite, m_sizeTextSmall, 1);				
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "ARTIST 3D", FontWhite, m_sizeTextTiny, FontsBitmaps.ALIGN_LEFT);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "CHRIS BAKER", FontWhite, m_sizeTextSmall, FontsBitmaps.ALIGN_LEFT);				
 			posY += height + 5;		
 			
 			if(GUI.Button(new Rect(posX, posY, width, height), string.Empty)) 
 			{
 				Application.ExternalEval("window.open('http://www.musician.example/','_blank')");
 			}
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "MUSIC", FontWhite, m_sizeTextTiny, 1);
-			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "JORDAN T.LEE", FontWhite, m_sizeTextSmall, 1);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 -  m_heightTextSmall - 2, width, height), "MUSIC", FontWhite, m_sizeTextTiny, FontsBitmaps.ALIGN_LEFT);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX + width/20, posY + height/2 + 2, width, height), "JORDAN T.LEE", FontWhite, m_sizeTextSmall, FontsBitmaps.ALIGN_LEFT);
 			posY += height + 5;
 			
 			break;

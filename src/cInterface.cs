@@ -196,7 +196,7 @@ public class cInterface : StateManager
 		
 		int x = Screen.width - (2 * sizeX) - (2 * marginX);
 		
-		if(GUI.Button(new Rect(x, y, sizeX, sizeX), string.Empty) && WorldEngine.Instance.State == 5)
+		if(GUI.Button(new Rect(x, y, sizeX, sizeX), string.Empty) && WorldEngine.Instance.State == WorldEngine.STATE_RUN)
 		{
 			Global.Sound = !Global.Sound;
 			WorldEngine.Instance.UpdateStateSound();
@@ -205,7 +205,7 @@ public class cInterface : StateManager
 		
 		x += sizeX + marginX;
 		
-		if(GUI.Button(new Rect(x, y, sizeX, sizeX), string.Empty) && WorldEngine.Instance.State == 5)
+		if(GUI.Button(new Rect(x, y, sizeX, sizeX), string.Empty) && WorldEngine.Instance.State == WorldEngine.STATE_RUN)
 		{
 			WorldEngine.Instance.PauseGame();
 		}
@@ -278,13 +278,13 @@ public class cInterface : StateManager
 		
 		int posYDialog = Screen.height / 7;
 		
-		if(Global.GameMode == 0)
+		if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 		{
-			m_dialog.Init(0, Global.Level, Screen.width, posYDialog);
+			m_dialog.Init(Dialog.DIALOG_LEVEL_BEGIN, Global.Level, Screen.width, posYDialog);
 		}
 		else
 		{
-			m_dialog.Init(6, Global.Level, Screen.width, posYDialog);
+			m_dialog.Init(Dialog.DIALOG_SURVIVAL, Global.Level, Screen.width, posYDialog);
 		}
 		
 		if(m_dialog.Data == null)
@@ -301,7 +301,7 @@ public class cInterface : StateManager
 		
 		int posYDialog = Screen.height / 6;
 		
-		m_dialog.Init(2, Global.Level, Screen.width, posYDialog);
+		m_dialog.Init(Dialog.DIALOG_SURVIVOR, Global.Level, Screen.width, posYDialog);
 		
 		if(m_dialog.Data == null)
 		{
@@ -317,7 +317,7 @@ public class cInterface : StateManager
 		
 		int posYDialog = Screen.height / 6;
 		
-		m_dialog.Init(4, Global.Level, Screen.width, posYDialog);
+		m_dialog.Init(Dialog.DIALOG_BALL_EXTRA, Global.Level, Screen.width, posYDialog);
 		
 		if(m_dialog.Data == null)
 		{
@@ -333,7 +333,7 @@ public class cInterface : StateManager
 		
 		int posYDialog = Screen.height / 6;
 		
-		m_dialog.Init(5, Global.Level, Screen.width, posYDialog);
+		m_dialog.Init(Dialog.DIALOG_BALL_GUIDED, Global.Level, Screen.width, posYDialog);
 		
 		if(m_dialog.Data == null)
 		{
@@ -370,7 +370,7 @@ public class cInterface : StateManager
 	{
 		Global.Money += _moneySurvivor;
 		
-		if(Global.GameMode == 1)
+		if(Global.GameMode == Global.GAME_MODE_SURVIVAL)
 		{
 			int n = UnityEngine.Random.Range(0, 7);
 			switch(n)
@@ -467,7 +467,7 @@ public class cInterface : StateManager
 					
 					WorldEngine.Instance.PlaySoundFxPrize_UltraStrike();
 					
-					if(Global.GameMode == 1)
+					if(Global.GameMode == Global.GAME_MODE_SURVIVAL)
 					{
 						if(UnityEngine.Random.Range(0, 100) > 40)
 						{
@@ -491,7 +491,7 @@ public class cInterface : StateManager
 					
 					WorldEngine.Instance.PlaySoundFxPrize_MegaStrike();
 					
-					if(Global.GameMode == 1)
+					if(Global.GameMode == Global.GAME_MODE_SURVIVAL)
 					{
 						if(UnityEngine.Random.Range(0, 100) > 40)
 						{
@@ -515,7 +515,7 @@ public class cInterface : StateManager
 					
 					WorldEngine.Instance.PlaySoundFxPrize_Strike();
 					
-					if(Global.GameMode == 1)
+					if(Global.GameMode == Global.GAME_MODE_SURVIVAL)
 					{
 						if(UnityEngine.Random.Range(0, 100) > 40)
 						{
@@ -537,7 +537,7 @@ public class cInterface : StateManager
 					
 					WorldEngine.Instance.PlaySoundFxPrize_MiniStrike();
 					
-					if(Global.GameMode == 1)
+					if(Global.GameMode == Global.GAME_MODE_SURVIVAL)
 					{
 						AddPrize(2,0,1,1,1,0,0);
 					}
@@ -550,7 +550,7 @@ public class cInterface : StateManager
 					m_extraMoney = _moneyEnemy * 1;
 					m_timeMoneyAnim = 0.25f;
 					
-					if(Global.GameMode == 1)
+					if(Global.GameMode == Global.GAME_MODE_SURVIVAL)
 					{
 						AddPrize(1,0,1,0,0,0,0);
 					}
@@ -560,7 +560,7 @@ public class cInterface : StateManager
 			{
 				m_resultMessage = "GREAT";
 				
-				if(Global.GameMode == 1)
+				if(Global.GameMode == Global.GAME_MODE_SURVIVAL)
 				{
 					AddPrize(1,0,0,0,0,0,0);
 				}
@@ -595,12 +595,12 @@ public class cInterface : StateManager
 		
 		if(m_extraMoney <= 0)
 		{
-			FontsBitmaps.TexturedGUILabel(new Rect(m_sizeAreaInfo, marginScoreY, Screen.width - m_sizeAreaInfo - m_sizeRadar, 10), Global.Money+"$", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+			FontsBitmaps.TexturedGUILabel(new Rect(m_sizeAreaInfo, marginScoreY, Screen.width - m_sizeAreaInfo - m_sizeRadar, 10), Global.Money+"$", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 		}
 		else
 		{
 			int normalMoney = (int)(m_fixMoney + m_extraMoney * (m_timeAcum / m_timeMoneyAnim));
-			FontsBitmaps.TexturedGUILabel(new Rect(m_sizeAreaInfo, marginScoreY, Screen.width - m_sizeAreaInfo - m_sizeRadar, 10), normalMoney+"$", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+			FontsBitmaps.TexturedGUILabel(new Rect(m_sizeAreaInfo, marginScoreY, Screen.width - m_sizeAreaInfo - m_sizeRadar, 10), normalMoney+"$", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			
 			m_timeAcum += Time.deltaTime;
 			if(m_timeAcum > m_timeMoneyAnim)
@@ -626,7 +626,7 @@ public class cInterface : StateManager
 			
 			Rect rectStrikeText = new Rect(rectStrike.x, rectStrike.y + 10 + (heightStrike - WorldEngine.Instance.HeightText)/2, heightStrike, heightStrike);
 			
-			FontsBitmaps.TexturedGUILabel(rectStrikeText, "X" + m_knockedEnemies, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+			FontsBitmaps.TexturedGUILabel(rectStrikeText, "X" + m_knockedEnemies, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 		}
 		
 		
@@ -661,13 +661,13 @@ public class cInterface : StateManager
 							break;
 					}
 					m_banner.InitAnimation();
-					m_banner.ChangeAnimation(0, true, 0, sizeXBanner, sizeYBanner);
+					m_banner.ChangeAnimation(0, true, FrameSprite.ALIGN_TOP_LEFT, sizeXBanner, sizeYBanner);
 				}
 				m_banner.Render(rectBanner.x, rectBanner.y);
 				
 				Rect rectBannerText = new Rect(rectBanner.x, rectBanner.y + (sizeYBanner - WorldEngine.Instance.HeightText)/2, sizeXBanner, sizeYBanner);
 				
-				FontsBitmaps.TexturedGUILabel(rectBannerText, m_resultMessage, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+				FontsBitmaps.TexturedGUILabel(rectBannerText, m_resultMessage, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			}		
 		}
 		else
@@ -788,7 +788,7 @@ public class cInterface : StateManager
 					}
 					GUI.DrawTexture(rectLeft, m_arrowLeft);
 					
-					if(Global.Level == 0)
+					if(Global.Level == Global.LEVEL_TUTORIAL)
 					{
 						int size = Screen.height / 6;
 						m_timeAcumFingerRetarded += Time.deltaTime;
@@ -816,7 +816,7 @@ public class cInterface : StateManager
 					}
 					GUI.DrawTexture(rectRight, m_arrowRight);
 					
-					if(Global.Level == 0)
+					if(Global.Level == Global.LEVEL_TUTORIAL)
 					{
 						int size = Screen.height / 6;
 						m_timeAcumFingerRetarded += Time.deltaTime;
@@ -841,10 +841,10 @@ public class cInterface : StateManager
 	private void RenderFaceEnemy(int _xIni, int _yIni)
 	{
 		int y = _yIni;
-		if(Global.GameMode == 0)
+		if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 		{
 			Rect rectWaves = new Rect(_xIni, _yIni, Screen.width, WorldEngine.Instance.HeightTextMicro);		
-			FontsBitmaps.TexturedGUILabel(rectWaves, "WAVES LEFT " + GameLevelManager.Instance.Zombies.Count, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextMicro, 1);
+			FontsBitmaps.TexturedGUILabel(rectWaves, "WAVES LEFT " + GameLevelManager.Instance.Zombies.Count, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextMicro, FontsBitmaps.ALIGN_LEFT);
 			y = (int)(_yIni + WorldEngine.Instance.HeightTextTiny);
 		}
 		

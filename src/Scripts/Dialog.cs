@@ -144,10 +144,10 @@ public class Dialog : StateManager
 			XmlNodeList tagDialogs=m_xmlData.GetElementsByTagName("list_dialogs");
 			m_skippable=tagDialogs[0].Attributes["skip"]!=null?tagDialogs[0].Attributes["skip"].Value=="1":true;
 			
-			if(Global.GameMode == 0)
+			if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 			{	
 				/*Porque solo en el primer nivel del modo normal puedo querer que no salga el boton de skip*/
-				if(_level == 0)
+				if(_level == Global.LEVEL_TUTORIAL)
 				{
 					m_skippable = !BallManager.Instance.TutorialBasic();
 				}
@@ -423,7 +423,7 @@ public class Dialog : StateManager
 		}
 		case ACTION_TRAVELLING_BACK:
 		{
-			if(WorldEngine.Instance.MyCamera.Mode == 0)
+			if(WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER)
 			{
 				WorldEngine.Instance.MyGameBoard.StartBoard(true);
 				ChangeState(STATE_DISAPPEAR);
@@ -490,7 +490,7 @@ public class Dialog : StateManager
 			IncreaseDialog();
 		}
 		
-		FontsBitmaps.TexturedGUILabel (new Rect (position.x, position.y  + (position.height-WorldEngine.Instance.HeightTextTiny)/2, position.width, position.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+		FontsBitmaps.TexturedGUILabel (new Rect (position.x, position.y  + (position.height-WorldEngine.Instance.HeightTextTiny)/2, position.width, position.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
 		
 		/*Boton SKIP*/
 		if(m_skippable)
@@ -500,7 +500,7 @@ public class Dialog : StateManager
 			{
 				ChangeState(STATE_DISAPPEAR);
 			}
-			FontsBitmaps.TexturedGUILabel (new Rect (rectSkip.x, rectSkip.y  + (rectSkip.height-WorldEngine.Instance.HeightTextTiny)/2, rectSkip.width, rectSkip.height), "SKIP", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+			FontsBitmaps.TexturedGUILabel (new Rect (rectSkip.x, rectSkip.y  + (rectSkip.height-WorldEngine.Instance.HeightTextTiny)/2, rectSkip.width, rectSkip.height), "SKIP", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
 		}
 	}
 	/*MONOBEHAVIOUR - METHODS*/
@@ -546,7 +546,7 @@ public class Dialog : StateManager
 			GUI.DrawTexture(new Rect(m_xIni, m_yIni+m_heightDialog/2-height/2, m_widthDialog, height), m_baseDialog);
 			if(m_timeAcum > 1)
 			{
-				ChangeState(0);
+				ChangeState(STATE_IDLE);
 			}
 			break;
 		}
@@ -716,7 +716,7 @@ public class Dialog : StateManager
 			}
 			
 			Rect position=new Rect(m_xIni+m_heightDialog, m_yIni+WorldEngine.Instance.HeightTextMicro/2, m_widthDialog-2*m_heightDialog, m_heightDialog);
-			FontsBitmaps.TexturedGUITextArea (position, m_text, WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextMicro, 1, Color.yellow);
+			FontsBitmaps.TexturedGUITextArea (position, m_text, WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextMicro, FontsBitmaps.ALIGN_LEFT, Color.yellow);
 			if(m_counter < m_dialogs.Count && m_dialogs[m_counter].Buttons && m_action == null)
 			{
 				RenderButtons();

@@ -18,7 +18,7 @@ public class RadarEnemy : FrameSprite
 	{
 		m_enemy = _enemy;
 		InitAnimation();
-		ChangeAnimation(0, true, 1, Screen.width/40, Screen.width/40);	
+		ChangeAnimation(0, true, ALIGN_CENTER, Screen.width/40, Screen.width/40);	
 	}
 	public void Render(int _xIni, int _yIni, int _width, int _height)
 	{	
@@ -59,7 +59,7 @@ public class RadarMine : FrameSprite
 	{
 		m_mine = _mine;
 		InitAnimation();
-		ChangeAnimation(0, true, 1, Screen.width/40, Screen.width/40);	
+		ChangeAnimation(0, true, ALIGN_CENTER, Screen.width/40, Screen.width/40);	
 	}
 	public void Render(int _xIni, int _yIni, int _width, int _height)
 	{	

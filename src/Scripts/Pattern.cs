@@ -557,7 +557,7 @@ public class Pattern : StateManager
             {
                 if (m_enemies[i] != null)
                 {
-                    if (m_enemies[i].State != 5)
+                    if (m_enemies[i].State != Enemy.STATE_DIE)
                     {
                         _allDestroyed = false;
                     }
@@ -582,9 +582,9 @@ public class Pattern : StateManager
             ChangeState(STATE_QUIET);
             for (int i = 0; i < m_enemies.Length; i++)
             {
-                if (m_enemies[i].State != 3)
+                if (m_enemies[i].State != Enemy.STATE_DOWN)
                 {
-                    m_enemies[i].ChangeState(2);
+                    m_enemies[i].ChangeState(Enemy.STATE_RUN);
                     m_enemies[i].StopPattern(false);
                 }
             }
@@ -599,13 +599,13 @@ public class Pattern : StateManager
         }
         switch (WorldEngine.Instance.BallThrown)
         {
-            case 1:
+            case BallManager.BALL_ICE:
                 WorldEngine.Instance.BallThrown = -1;
                 m_speedFrozen = 5.0f;
                 ChangeState(STATE_FROZEN);
                 WorldEngine.Instance.MyGameBoard.MyBall.DestroyIce();
                 break;
-            case 5:
+            case BallManager.BALL_GUIDED:
                 WorldEngine.Instance.MyInterface.AddEnemyKnocked(m_money, m_initialAngle, _enemy.Life);
                 UnFrozen();
                 break;
@@ -727,7 +727,7 @@ public class Pattern : StateManager
                         }
                         break;
                 }
-                if (m_timeAcum > 14.0f && WorldEngine.Instance.MyCamera.Mode == 0)
+                if (m_timeAcum > 14.0f && WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER)
                 {
                     ChangeState(STATE_QUIET);
                     StartPattern(true);

@@ -196,7 +196,7 @@ public class EnemyManager : StateManagerNoMono{
 
       int specialmode = -1;
 
-      if(_type == 15){
+      if(_type == Enemy.TYPE_ENEMY_MICHAEL){
         specialmode = 0;
       }
 
@@ -206,7 +206,7 @@ public class EnemyManager : StateManagerNoMono{
         Enemy enemy;
         if(specialmode >= 0){
           if(specialmode == 0){
-            enemy = AddEnemy(15, 1000, speed, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), go, _money);
+            enemy = AddEnemy(Enemy.TYPE_ENEMY_MICHAEL, 1000, speed, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), go, _money);
           }
           else{
             enemy = AddEnemy(specialmode - 1, (int)life, speed, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), go, _money);
@@ -364,7 +364,7 @@ public class EnemyManager : StateManagerNoMono{
     for(int i = 0; i < m_patterns.Count; i ++){
       Pattern pattern = m_patterns[i];
       if(pattern.TestEnemy(_enemy)){
-        if(pattern.State != 0){
+        if(pattern.State != Pattern.STATE_QUIET){
           pattern.StopPatternByMine();
         }
       }
@@ -374,7 +374,7 @@ public class EnemyManager : StateManagerNoMono{
   public void ApplyExplosionMine(Vector3 _position, int _damage, float _range, int _intensity){
     for(int i = 0; i < m_enemies.Count; i ++){
       if(Global.DistanceXZ(m_enemies[i].Character.transform.position, _position) < _range){
-        if(m_enemies[i].State == 2 || m_enemies[i].State == 10 || m_enemies[i].State == 1){
+        if(m_enemies[i].State == Enemy.STATE_RUN || m_enemies[i].State == Enemy.STATE_RUN_GAMEOVER || m_enemies[i].State == Enemy.STATE_IDLE){
           StopPatternEnemy(m_enemies[i]);
           m_enemies[i].ApplyDamage(_position, _damage, _range, _intensity);
         }
@@ -565,8 +565,8 @@ public class EnemyManager : StateManagerNoMono{
 
         GetClosestAngleEnemy();
 
-        if(WorldEngine.Instance.MyCamera.Mode == 0){
-          if(Global.GameMode == 1){
+        if(WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER){
+          if(Global.GameMode == Global.GAME_MODE_SURVIVAL){
             if(GameLevelManager.Instance.UnitsGenerationZombies == 0 && 
                GameLevelManager.Instance.UnitsGenerationSurvivors == 0 &&
                m_patterns.Count == 0 &&

@@ -108,7 +108,7 @@ public class Mine : Actor, IUnit {
 
     if(m_nameObjectCollided == "enemy"){
       Enemy enemy = other.collider.gameObject.GetComponent<Enemy>();
-      if(enemy.State == 2 || enemy.State == 10){
+      if(enemy.State == Enemy.STATE_RUN || enemy.State == Enemy.STATE_RUN_GAMEOVER){
         ChangeState(STATE_EXPLODE);
       }
     }

@@ -118,7 +118,7 @@ public class Slots : StateManager
 		}
 
 		int posicionRelativa = 0;
-		for(int i = 0; i < 7; i++)
+		for(int i = 0; i < BallManager.TOTAL_NUMBER_BALLS; i++)
 		{
 			if(BallManager.Instance.AmountBalls[i] > 0)
 			{
@@ -142,7 +142,7 @@ public class Slots : StateManager
 
 		m_itemsHeight = BallManager.Instance.TotalBallsAvailable() * m_heightSlot;
 		int cont = 0;
-		for(i = 0; i < 7; i++)
+		for(i = 0; i < BallManager.TOTAL_NUMBER_BALLS; i++)
 		{
 			if(BallManager.Instance.AmountBalls[i] > 0)
 			{

@@ -39,15 +39,15 @@ public class SlotsPrize : StateManagerNoMono
 		
 		m_selectedSlot = -1;
 		
-		m_amountBalls = new int[7];
+		m_amountBalls = new int[BallManager.TOTAL_NUMBER_BALLS];
 		
-		m_amountBalls[0] = _ballNormal;
-		m_amountBalls[1] = _ballIce;
-		m_amountBalls[2] = _ballBig;
-		m_amountBalls[3] = _ballExplode;
-		m_amountBalls[5] = _ballGuided;
-		m_amountBalls[4] = _ballThree;
-		m_amountBalls[6] = _ballNuclear;
+		m_amountBalls[BallManager.BALL_NORMAL] = _ballNormal;
+		m_amountBalls[BallManager.BALL_ICE] = _ballIce;
+		m_amountBalls[BallManager.BALL_BIG] = _ballBig;
+		m_amountBalls[BallManager.BALL_EXPLODE] = _ballExplode;
+		m_amountBalls[BallManager.BALL_GUIDED] = _ballGuided;
+		m_amountBalls[BallManager.BALL_THREE] = _ballThree;
+		m_amountBalls[BallManager.BALL_NUCLEAR] = _ballNuclear;
 
 		int speed = (int)(Screen.height / 2.5f);
 		m_speedScroll = Random.Range(speed, speed +100);
@@ -92,7 +92,7 @@ public class SlotsPrize : StateManagerNoMono
 	{
 		int i;
 		int cont = 0;
-		for(i = 0; i < 7; i++)
+		for(i = 0; i < BallManager.TOTAL_NUMBER_BALLS; i++)
 		{
 			if(m_amountBalls[i] > 0)
 			{
@@ -104,7 +104,7 @@ public class SlotsPrize : StateManagerNoMono
 	
 	private int GetFirstNumberBall()
 	{
-		for(int i = 0; i < 7; i++)
+		for(int i = 0; i < BallManager.TOTAL_NUMBER_BALLS; i++)
 		{
 			if(m_amountBalls[i] > 0)
 			{

@@ -97,7 +97,7 @@ public class GameLevelManager : StateManager
 			m_experience = int.Parse(m_xmlLevel.FirstChild.Attributes["experience"].Value);
 			m_balls = int.Parse(m_xmlLevel.FirstChild.Attributes["balls"].Value);		
 			
-			if (Global.GameMode == 1)
+			if (Global.GameMode == Global.GAME_MODE_SURVIVAL)
 			{
 				LoadLevel();	
 			}
@@ -267,7 +267,7 @@ public class GameLevelManager : StateManager
 		switch(m_state)
 		{
 		case STATE_IDLE:
-			if (Global.GameMode == 1)
+			if (Global.GameMode == Global.GAME_MODE_SURVIVAL)
 			{
 				UpdateSurvivalLevel();
 			}

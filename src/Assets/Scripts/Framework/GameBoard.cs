@@ -167,7 +167,7 @@ public class GameBoard : StateManager
 	public Ball AskForBall(Vector3 origin, Vector3 target, int _type,bool _follow,bool _velocity, int _indexThree)
 	{
 		GameObject ballObj;
-		if(_type == 4 && _indexThree != -1){
+		if(_type == BallManager.BALL_THREE && _indexThree != -1){
 			ballObj = (GameObject)Instantiate(WorldEngine.Instance.ballsThree[_indexThree], new Vector3(-1, -1, -1), new Quaternion(0, 0, 0, 0));
 		}else{
 			ballObj = (GameObject)Instantiate(WorldEngine.Instance.balls[_type], new Vector3(-1, -1, -1), new Quaternion(0, 0, 0, 0));

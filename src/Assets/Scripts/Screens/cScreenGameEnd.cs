@@ -53,7 +53,7 @@ public class cScreenGameEnd : StateManager
         if(GUI.Button(rRight, string.Empty))
         {
             WorldEngine.Instance.ExitToMenu();
-            Global.AskToGoToMenuState = 8;
+            Global.AskToGoToMenuState = MenusScript.STATE_MAIN_CREDITS;
         }
         FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall) / 2, rRight.width, rRight.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
     }

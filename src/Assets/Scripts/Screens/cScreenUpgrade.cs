@@ -103,7 +103,7 @@ public class cScreenUpgrade : StateManager
 		int slotHeight = (int)((rShop.height - marginTop) / 7);
 		int xIniSlot = (int)(rShop.x + 5);
 		int xDescriptionSlot = xIniSlot + slotHeight + 6;
-		for(int z = 0; z < 7; ++z)
+		for(int z = 0; z < BallManager.TOTAL_NUMBER_BALLS; ++z)
 		{
 			GUI.skin = m_skinEmpty;
 			Rect rImage = new Rect(xIniSlot+3,slotY + 3, slotHeight - 6, slotHeight - 6);

@@ -1035,7 +1035,7 @@ public class WorldEngine : StateManager
     public void NextLevel()
     {
     	// Pasamos al siguiente nivel
-    	Global.AskToGoToMenuState = STATE_RUN;
+    	Global.AskToGoToMenuState = MenusScript.STATE_MENU_PLAY;
     	Global.Level++;
 		Global.Experience += GameLevelManager.Instance.Experience;
     	BallManager.Instance.Save();
@@ -1046,12 +1046,12 @@ public class WorldEngine : StateManager
     public void ExitToMenuAfterWin()
     {
     	// Pasamos al siguiente nivel
-    	Global.AskToGoToMenuState = -1;
+    	Global.AskToGoToMenuState = MenusScript.STATE_NULL;
     	if( Global.Level < levelsData.Length - 1 ) Global.Level++;
 		Global.Experience += GameLevelManager.Instance.Experience;
     	BallManager.Instance.Save();
     	
-		Global.AskToGoToMenuState = 2;
+		Global.AskToGoToMenuState = MenusScript.STATE_MENU_MAIN;
     	
     	ChangeState( STATE_LOAD_MENU );
     }
@@ -1078,7 +1078,7 @@ public class WorldEngine : StateManager
     public void ExitToMenu()
     {
 		BallManager.Instance.ResetLevelValues();
-    	Global.AskToGoToMenuState = 2;
+    	Global.AskToGoToMenuState = MenusScript.STATE_MENU_MAIN;
     	ChangeState( STATE_LOAD_MENU );
     }
     

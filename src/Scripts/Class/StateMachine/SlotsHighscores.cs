@@ -162,9 +162,9 @@ public class SlotsHighscores : StateManager
 				y += m_heightSlot ;
 
 				// Dibujando texto
-				FontsBitmaps.TexturedGUILabel (new Rect (temp.x+10, temp.y+(temp.height-MenusScript.Instance.HeightTextSmall)/2, temp.width, temp.height), (i+1)+". "+m_slots[i].Name, MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, 1) ;
+				FontsBitmaps.TexturedGUILabel (new Rect (temp.x+10, temp.y+(temp.height-MenusScript.Instance.HeightTextSmall)/2, temp.width, temp.height), (i+1)+". "+m_slots[i].Name, MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, FontsBitmaps.ALIGN_LEFT) ;
 
-				FontsBitmaps.TexturedGUILabel (new Rect (temp.x, temp.y+(temp.height-MenusScript.Instance.HeightTextSmall)/2, temp.width-10, temp.height),m_slots[i].Money.ToString (), MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, 2) ;
+				FontsBitmaps.TexturedGUILabel (new Rect (temp.x, temp.y+(temp.height-MenusScript.Instance.HeightTextSmall)/2, temp.width-10, temp.height),m_slots[i].Money.ToString (), MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, FontsBitmaps.ALIGN_RIGHT) ;
 
 			}
 		}
