@@ -70,7 +70,7 @@ public class LevelSelector : StateManager {
 		m_destination = destination.GetComponent<FrameSprite>();
 		m_destination.InitAnimation();
 		
-		m_destination.ChangeAnimation(FrameSprite.ANIMATION_DESTINATION,true,1,Screen.height/12,Screen.height/12);
+		m_destination.ChangeAnimation(FrameSprite.ANIMATION_DESTINATION,true,FrameSprite.ALIGN_CENTER,Screen.height/12,Screen.height/12);
 		
 		m_currentLevel = Global.Level-1;
 		m_nextLevel = Global.Level;
@@ -151,7 +151,7 @@ public class LevelSelector : StateManager {
 		switch(m_state){
 		case STATE_RUNNING:
 			if(m_iterator==1){
-				m_girl.ChangeAnimation(FrameSprite.ANIMATION_SELECTED_RUN, true,2,(m_initialPosition.x>m_targetPosition.x),offsetGirl, sizeFinger);
+				m_girl.ChangeAnimation(FrameSprite.ANIMATION_SELECTED_RUN, true,FrameSprite.ALIGN_CENTER_BOTTOM,(m_initialPosition.x>m_targetPosition.x),offsetGirl, sizeFinger);
 			}
 			
 			m_timeAcum+=Time.deltaTime;
@@ -167,7 +167,7 @@ public class LevelSelector : StateManager {
 		
 		case STATE_TITLE:
 			if(m_iterator==1){
-				m_girl.ChangeAnimation(FrameSprite.ANIMATION_SELECTED_IDLE, true,2,(m_initialPosition.x>m_targetPosition.x),offsetGirl, sizeFinger);
+				m_girl.ChangeAnimation(FrameSprite.ANIMATION_SELECTED_IDLE, true,FrameSprite.ALIGN_CENTER_BOTTOM,(m_initialPosition.x>m_targetPosition.x),offsetGirl, sizeFinger);
 			}
 			
 			m_timeAcum+=Time.deltaTime;
@@ -185,7 +185,7 @@ public class LevelSelector : StateManager {
 		
 		case STATE_IDLE:
 			if(m_iterator==1){
-				m_girl.ChangeAnimation(FrameSprite.ANIMATION_SELECTED_IDLE, true,2,(m_initialPosition.x>m_targetPosition.x),offsetGirl, sizeFinger);
+				m_girl.ChangeAnimation(FrameSprite.ANIMATION_SELECTED_IDLE, true,FrameSprite.ALIGN_CENTER_BOTTOM,(m_initialPosition.x>m_targetPosition.x),offsetGirl, sizeFinger);
 			}
 			Rect _rect = new Rect(0,auxY,Screen.width, m_heightTitle);
 			GUI.DrawTexture(_rect,m_black);

@@ -15,7 +15,7 @@ public class RadarSurvivor : FrameSprite
 	{
 		m_survivor = _survivor;
 		InitAnimation();
-		ChangeAnimation(0, true, 1, Screen.width /40, Screen.width /40);
+		ChangeAnimation(0, true, ALIGN_CENTER, Screen.width /40, Screen.width /40);
 	}
 
 	public void Render(int _xIni, int _yIni, int _width, int _height)
@@ -37,7 +37,7 @@ public class RadarSurvivor : FrameSprite
 
 		if(m_survivor.LeftTime != -1)
 		{
-			FontsBitmaps.TexturedGUILabel(new Rect(_xIni + midleWidth + newY, _yIni + midleHeight + newX, 20, 20), m_survivor.LeftTime.ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+			FontsBitmaps.TexturedGUILabel(new Rect(_xIni + midleWidth + newY, _yIni + midleHeight + newX, 20, 20), m_survivor.LeftTime.ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
 		}
 	}
 }

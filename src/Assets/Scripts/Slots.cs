@@ -155,8 +155,8 @@ public class Slots : StateManager
 				}
 				auxY += m_heightSlot;
 				
-				FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(i), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextMicro, 0);
-				FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), BallManager.Instance.AmountBalls[i].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 2);
+				FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(i), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextMicro, FontsBitmaps.ALIGN_MIDDLE);
+				FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), BallManager.Instance.AmountBalls[i].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_RIGHT);
 
 				int damageAmount = BallManager.Instance.DamageBalls[i] / 100;
 				

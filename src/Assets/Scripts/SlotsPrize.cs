@@ -134,7 +134,7 @@ public class SlotsPrize : StateManagerNoMono
 			int i;
 			int auxY = 0;
 
-			FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y - WorldEngine.Instance.HeightText - 2, Screen.width, WorldEngine.Instance.HeightText), "PRESS FOR PRIZE " + (5 - (int)m_timeAcum), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+			FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y - WorldEngine.Instance.HeightText - 2, Screen.width, WorldEngine.Instance.HeightText), "PRESS FOR PRIZE " + (5 - (int)m_timeAcum), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 
 			GUI.BeginScrollView(m_slotsArea, m_scrollPosition, m_viewArea);
 			for(i = 0; i < 9; i++)
@@ -149,8 +149,8 @@ public class SlotsPrize : StateManagerNoMono
 						GUI.DrawTexture(new Rect(4, auxY+4, m_widthSlot - 8, m_heightSlot - 8), m_interface.m_ballsTextures[i]);
 						auxY += m_heightSlot;
 						
-						FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(i), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
-						FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[i].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+						FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(i), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
+						FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[i].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
 						selectedposicion = i;
 					}
 				}
@@ -168,8 +168,8 @@ public class SlotsPrize : StateManagerNoMono
 					GUI.DrawTexture(new Rect(4, auxY+4, m_widthSlot - 8, m_heightSlot - 8), m_interface.m_ballsTextures[firstBall]);
 					auxY += m_heightSlot;
 					
-					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(firstBall), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
-					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[firstBall].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + 4, slot.width, slot.height), BallManager.Instance.GetTitleBall(firstBall), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
+					FontsBitmaps.TexturedGUILabel(new Rect(slot.x, slot.y + slot.height - WorldEngine.Instance.HeightTextTiny - 4, slot.width, slot.height), m_amountBalls[firstBall].ToString(), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
 					selectedposicion = firstBall;
 				}
 				if((i >= 7 || m_amountBalls[i] > 0) && Mathf.Abs(m_viewArea.y + (m_widthSlot / 2) - auxY) < m_widthSlot)
@@ -195,7 +195,7 @@ public class SlotsPrize : StateManagerNoMono
 			m_viewArea.y = 0;
 			if(m_selectedSlot != -1)
 			{
-				FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y - WorldEngine.Instance.HeightText, Screen.width, WorldEngine.Instance.HeightText), "BALL " + BallManager.Instance.GetTitleBall(m_selectedSlot), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+				FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y - WorldEngine.Instance.HeightText, Screen.width, WorldEngine.Instance.HeightText), "BALL " + BallManager.Instance.GetTitleBall(m_selectedSlot), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			}
 			GUI.BeginScrollView(m_slotsArea, m_scrollPosition, m_viewArea);
 			if(m_selectedSlot != -1)
@@ -210,11 +210,11 @@ public class SlotsPrize : StateManagerNoMono
 
 			if(m_selectedSlot != -1)
 			{
-				FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y + m_heightSlot, Screen.width, WorldEngine.Instance.HeightText), "X" + m_amountBalls[m_selectedSlot], WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+				FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y + m_heightSlot, Screen.width, WorldEngine.Instance.HeightText), "X" + m_amountBalls[m_selectedSlot], WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			}
 			else
 			{
-				FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y + m_heightSlot, Screen.width, WorldEngine.Instance.HeightText), "NOTHING", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+				FontsBitmaps.TexturedGUILabel(new Rect(0, m_slotsArea.y + m_heightSlot, Screen.width, WorldEngine.Instance.HeightText), "NOTHING", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			}
 			
 			m_timeAcum += Time.deltaTime;

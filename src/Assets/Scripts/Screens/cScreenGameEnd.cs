@@ -34,7 +34,7 @@ public class cScreenGameEnd : StateManager
         Rect r = new Rect( (Screen.width - width) / 2, yIni + height / 3, width, height);
         GUI.DrawTexture(r, m_backgroundTitle);
 
-        FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + (height - WorldEngine.Instance.HeightTextSmall) / 2, width, height), _text, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+        FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + (height - WorldEngine.Instance.HeightTextSmall) / 2, width, height), _text, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
     }
 
     void OnGUI()
@@ -55,6 +55,6 @@ public class cScreenGameEnd : StateManager
             WorldEngine.Instance.ExitToMenu();
             Global.AskToGoToMenuState = MenusScript.STATE_MAIN_CREDITS;
         }
-        FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall) / 2, rRight.width, rRight.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+        FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall) / 2, rRight.width, rRight.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
     }
 }

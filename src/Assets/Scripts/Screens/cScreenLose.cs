@@ -37,7 +37,7 @@ public class cScreenLose : StateManager
 	{
 		int yPos = _yIni;
 			
-		FontsBitmaps.TexturedGUILabel(new Rect(0, yPos, Screen.width,WorldEngine.Instance.HeightText), "YOUR SCORE " + Global.Money, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+		FontsBitmaps.TexturedGUILabel(new Rect(0, yPos, Screen.width,WorldEngine.Instance.HeightText), "YOUR SCORE " + Global.Money, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 		yPos += heightSlot;
 		int widthNamePlayer = Screen.width / 2;
 		if(m_stateButton == SCORE_SHOW)
@@ -72,13 +72,13 @@ public class cScreenLose : StateManager
 		switch(m_stateButton)
 		{
 			case SCORE_SHOW:
-				FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (heightSlot - WorldEngine.Instance.HeightText) / 2, widthButton, heightSlot), "SUBMIT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+				FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (heightSlot - WorldEngine.Instance.HeightText) / 2, widthButton, heightSlot), "SUBMIT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			break;
 			case SCORE_SUBMITTING:
-				FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (heightSlot - WorldEngine.Instance.HeightText) / 2, widthButton, heightSlot), "SENDING", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+				FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (heightSlot - WorldEngine.Instance.HeightText) / 2, widthButton, heightSlot), "SENDING", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			break;
 			default:
-				FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (heightSlot - WorldEngine.Instance.HeightText) / 2, widthButton, heightSlot), "RANKING", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+				FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (heightSlot - WorldEngine.Instance.HeightText) / 2, widthButton, heightSlot), "RANKING", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 			break;
 		}
 	}
@@ -111,7 +111,7 @@ public class cScreenLose : StateManager
         Rect r = new Rect((Screen.width - width) / 2, yIni + height / 3, width, height);
         GUI.DrawTexture(r, m_backgroundTitle);
 
-        FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + (height - WorldEngine.Instance.HeightTextSmall) / 2, width, height), _text, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+        FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + (height - WorldEngine.Instance.HeightTextSmall) / 2, width, height), _text, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
     }
 
     void OnGUI()
@@ -128,14 +128,14 @@ public class cScreenLose : StateManager
 		 {
 			WorldEngine.Instance.ExitToMenu();
 		}
-		FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (rLeft.height - WorldEngine.Instance.HeightTextSmall)/2, rLeft.width, rLeft.height), "EXIT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+		FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (rLeft.height - WorldEngine.Instance.HeightTextSmall)/2, rLeft.width, rLeft.height), "EXIT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
 
 	        Rect rRight = new Rect(Screen.width - widthButton - 5, Screen.height - heightButton - 5, widthButton, heightButton);
         if(GUI.Button(rRight, string.Empty))
 		 {
 			WorldEngine.Instance.Retry();
 		}
-        FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall)/2, rRight.width, rRight.height), "RETRY", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+        FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall)/2, rRight.width, rRight.height), "RETRY", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
 
 		if( Global.GameMode == Global.GAME_MODE_SURVIVAL )
 		{

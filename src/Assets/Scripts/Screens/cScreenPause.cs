@@ -69,7 +69,7 @@ public class cScreenPause : StateManager
 							m_action = 0;
 							ChangeState(STATE_DISSAPEAR);
 						}
-						FontsBitmaps.TexturedGUILabel(new Rect(xIni, yPos + (heightScores - WorldEngine.Instance.HeightText) / 2, widthScores, heightScores), "RESUME", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+						FontsBitmaps.TexturedGUILabel(new Rect(xIni, yPos + (heightScores - WorldEngine.Instance.HeightText) / 2, widthScores, heightScores), "RESUME", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 						yPos += heightScores + 5;
 						
 						if(GUI.Button(new Rect(xIni, yPos, widthScores, heightScores), string.Empty))
@@ -77,7 +77,7 @@ public class cScreenPause : StateManager
 							m_action = 1;
 							ChangeState(STATE_DISSAPEAR);
 						}
-						FontsBitmaps.TexturedGUILabel(new Rect(xIni, yPos + (heightScores - WorldEngine.Instance.HeightText) / 2, widthScores, heightScores), "RETRY", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+						FontsBitmaps.TexturedGUILabel(new Rect(xIni, yPos + (heightScores - WorldEngine.Instance.HeightText) / 2, widthScores, heightScores), "RETRY", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 						yPos += heightScores + 5;
 
 						if(GUI.Button(new Rect(xIni, yPos, widthScores, heightScores), string.Empty))
@@ -85,7 +85,7 @@ public class cScreenPause : StateManager
 							m_action = 2;
 							ChangeState(STATE_DISSAPEAR);
 						}
-						FontsBitmaps.TexturedGUILabel(new Rect(xIni, yPos + (heightScores - WorldEngine.Instance.HeightText) / 2, widthScores, heightScores), "EXIT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+						FontsBitmaps.TexturedGUILabel(new Rect(xIni, yPos + (heightScores - WorldEngine.Instance.HeightText) / 2, widthScores, heightScores), "EXIT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 						yPos += heightScores + 5;
 				
 			     }

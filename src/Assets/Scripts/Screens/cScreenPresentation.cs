@@ -68,13 +68,13 @@ public class cScreenPresentation : StateManager
 						Rect r = new Rect(0, m_yIni, Screen.width, baseY);
 						if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 						{
-							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 - WorldEngine.Instance.HeightText, r.width, r.height), "Level-" + (Global.Level+1), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
-							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 + 5, r.width, r.height), Global.City, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 - WorldEngine.Instance.HeightText, r.width, r.height), "Level-" + (Global.Level+1), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
+							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 + 5, r.width, r.height), Global.City, WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 						}
 						else
 						{
-							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 - WorldEngine.Instance.HeightText, r.width, r.height), "SURVIVAL", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
-							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 + 5, r.width, r.height), "SOMEWHERE...", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, 0);
+							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 - WorldEngine.Instance.HeightText, r.width, r.height), "SURVIVAL", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
+							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 + 5, r.width, r.height), "SOMEWHERE...", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);
 						}
 						
 			
@@ -87,7 +87,7 @@ public class cScreenPresentation : StateManager
 					WorldEngine.Instance.PlaySoundFxSelection();							
 					ChangeState(STATE_DISSAPEAR);
 				}
-						FontsBitmaps.TexturedGUILabel(new Rect(rButtonPlay.x, rButtonPlay.y + (rButtonPlay.height - WorldEngine.Instance.HeightTextSmall) / 2, rButtonPlay.width, rButtonPlay.height), "PLAY", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+						FontsBitmaps.TexturedGUILabel(new Rect(rButtonPlay.x, rButtonPlay.y + (rButtonPlay.height - WorldEngine.Instance.HeightTextSmall) / 2, rButtonPlay.width, rButtonPlay.height), "PLAY", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
 			
 			     }
 			     break;				

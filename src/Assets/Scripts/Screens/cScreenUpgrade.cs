@@ -90,12 +90,12 @@ public class cScreenUpgrade : StateManager
 		int heightTitle = Screen.height / 12;
 		Rect rTitle = new Rect(rShop.x + rShop.width - widthTitle, rShop.y - heightTitle / 3, widthTitle, heightTitle);
 		GUI.DrawTexture(rTitle, m_backgroundTitle);
-		Vector2 w = FontsBitmaps.TexturedGUILabel(new Rect(rTitle.x + rTitle.width / 10, rTitle.y +(rTitle.height - WorldEngine.Instance.HeightText)/2-3, rTitle.width, rTitle.height), "SHOP", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeText, 1);
+		Vector2 w = FontsBitmaps.TexturedGUILabel(new Rect(rTitle.x + rTitle.width / 10, rTitle.y +(rTitle.height - WorldEngine.Instance.HeightText)/2-3, rTitle.width, rTitle.height), "SHOP", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_LEFT);
 		int yPos = (int)(rTitle.y + rTitle.height + WorldEngine.Instance.HeightTextTiny / 3);
 		int xPos = (int)(rTitle.x);
-		w = FontsBitmaps.TexturedGUILabel(new Rect(xPos, yPos, rTitle.width, WorldEngine.Instance.HeightTextTiny), "MONEY " + Global.Money + "$", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, 2);
+		w = FontsBitmaps.TexturedGUILabel(new Rect(xPos, yPos, rTitle.width, WorldEngine.Instance.HeightTextTiny), "MONEY " + Global.Money + "$", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_RIGHT);
 		yPos += (int)(4 * WorldEngine.Instance.HeightTextTiny / 3);
-		FontsBitmaps.TexturedGUILabel(new Rect(xPos, yPos, rTitle.width, WorldEngine.Instance.HeightTextTiny), "EXPERIENCE " + Global.Experience, WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, 2);
+		FontsBitmaps.TexturedGUILabel(new Rect(xPos, yPos, rTitle.width, WorldEngine.Instance.HeightTextTiny), "EXPERIENCE " + Global.Experience, WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_RIGHT);
 		
 		int slotY = 0;
 		int marginTop = (int)(rShop.height / 5);
@@ -109,7 +109,7 @@ public class cScreenUpgrade : StateManager
 			Rect rImage = new Rect(xIniSlot+3,slotY + 3, slotHeight - 6, slotHeight - 6);
 			Rect rDescription = new Rect(xDescriptionSlot-6,rImage.y, rShop.width - 12 - slotHeight, rImage.height);
 			GUI.DrawTexture(rDescription, m_backgroundDescription);
-			FontsBitmaps.TexturedGUILabel(new Rect(xDescriptionSlot, slotY + slotHeight / 10, 0, WorldEngine.Instance.HeightTextTiny), BallManager.Instance.GetTitleBall(z), WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, 1);
+			FontsBitmaps.TexturedGUILabel(new Rect(xDescriptionSlot, slotY + slotHeight / 10, 0, WorldEngine.Instance.HeightTextTiny), BallManager.Instance.GetTitleBall(z), WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_LEFT);
 			if(GUI.Button(new Rect(rImage.x,rImage.y,rImage.width,rImage.height), string.Empty))
 			{
 				if(!BallManager.Instance.UnlockedBalls[z] && Global.GameMode == Global.GAME_MODE_3_STRIKES)
@@ -146,12 +146,12 @@ public class cScreenUpgrade : StateManager
 					{
 						UnlockBall(z);
 					}
-					FontsBitmaps.TexturedGUILabel(new Rect(rUnlock.x, rUnlock.y + (rUnlock.height - WorldEngine.Instance.HeightTextMicro) / 2, rUnlock.width, rUnlock.height), "UNLOCK " + BallManager.Instance.ExperienceBalls[z], WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextMicro, 0);					
+					FontsBitmaps.TexturedGUILabel(new Rect(rUnlock.x, rUnlock.y + (rUnlock.height - WorldEngine.Instance.HeightTextMicro) / 2, rUnlock.width, rUnlock.height), "UNLOCK " + BallManager.Instance.ExperienceBalls[z], WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextMicro, FontsBitmaps.ALIGN_MIDDLE);					
 				}								
 			}
 			else
 			{
-				FontsBitmaps.TexturedGUILabel(new Rect(xDescriptionSlot,slotY +  (slotHeight - WorldEngine.Instance.HeightTextSmall - 4),slotHeight,WorldEngine.Instance.HeightTextSmall), BallManager.Instance.AmountBalls[z] + "", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextSmall, 1);												
+				FontsBitmaps.TexturedGUILabel(new Rect(xDescriptionSlot,slotY +  (slotHeight - WorldEngine.Instance.HeightTextSmall - 4),slotHeight,WorldEngine.Instance.HeightTextSmall), BallManager.Instance.AmountBalls[z] + "", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_LEFT);												
 				int impactsAmount = BallManager.Instance.DamageBalls[z] / 100;
 				int heightHeart = slotHeight / 5;
 				int xIniHeart = xIniSlot + slotHeight - slotHeight / 15;
@@ -176,7 +176,7 @@ public class cScreenUpgrade : StateManager
 					{
 						BuyBall(z);
 					}
-					FontsBitmaps.TexturedGUILabel(new Rect(rBuy.x, rBuy.y + (rBuy.height - WorldEngine.Instance.HeightTextTiny) / 2, rBuy.width, rBuy.height), BallManager.Instance.PriceBalls[z] + "$", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, 0);
+					FontsBitmaps.TexturedGUILabel(new Rect(rBuy.x, rBuy.y + (rBuy.height - WorldEngine.Instance.HeightTextTiny) / 2, rBuy.width, rBuy.height), BallManager.Instance.PriceBalls[z] + "$", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE);
 				}
 			}
 			slotY += slotHeight;
@@ -197,21 +197,21 @@ public class cScreenUpgrade : StateManager
 				WorldEngine.Instance.ExitToGameModeSelection();
 			}
 		}
-		FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (rLeft.height - WorldEngine.Instance.HeightTextSmall)/2, rLeft.width, rLeft.height), "BACK", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+		FontsBitmaps.TexturedGUILabel(new Rect(rLeft.x, rLeft.y + (rLeft.height - WorldEngine.Instance.HeightTextSmall)/2, rLeft.width, rLeft.height), "BACK", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
 		
 		Rect rCenter = new Rect((Screen.width- widthButton) / 2, Screen.height-heightButton, widthButton, heightButton-5);
 		if(GUI.Button(rCenter, string.Empty))
 		{
 			ClearValues();
 		}
-		FontsBitmaps.TexturedGUILabel(new Rect(rCenter.x, rCenter.y + (rCenter.height - WorldEngine.Instance.HeightTextSmall)/2, rCenter.width, rCenter.height), "CLEAR", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+		FontsBitmaps.TexturedGUILabel(new Rect(rCenter.x, rCenter.y + (rCenter.height - WorldEngine.Instance.HeightTextSmall)/2, rCenter.width, rCenter.height), "CLEAR", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
 
 		Rect rRight = new Rect(Screen.width - widthButton - 5, Screen.height - heightButton, widthButton, heightButton-5);
 		if(GUI.Button(rRight, string.Empty))
 		{
 			NextScreen();
 		}
-		FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall)/2, rRight.width, rRight.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, 0);
+		FontsBitmaps.TexturedGUILabel(new Rect(rRight.x, rRight.y + (rRight.height - WorldEngine.Instance.HeightTextSmall)/2, rRight.width, rRight.height), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_MIDDLE);
 		
     }
 
