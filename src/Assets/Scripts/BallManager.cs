@@ -353,7 +353,7 @@ public class BallManager : StateManager {
 		PlayerPrefs.DeleteAll();
 		
 		// Level
-		Global.Level = 0;
+		Global.Level = Global.LEVEL_TUTORIAL;
 		Global.Money = 0;
 		Global.Experience = 0;
 		

@@ -115,7 +115,7 @@ public class Player : Actor, IUnit{
 				ChangeState(STATE_THROWING);
 				BallManager.Instance.AmountBalls[_type] = iAmount - 1;
 				if ((iAmount - 1) <= 0){
-					WorldEngine.Instance.BallSelected = 0;
+					WorldEngine.Instance.BallSelected = BallManager.BALL_NORMAL;
 					WorldEngine.Instance.MyInterface.SlotsBalls.SetSelectedSlot(0);
 				}
 				

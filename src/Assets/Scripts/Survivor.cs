@@ -109,7 +109,7 @@ public class Survivor : Actor, IUnit{
 		
 		base.Logic();
 		
-		if(Global.GameMode == Global.GAME_MODE_3_STRIKES && Global.Level == 0 && m_state!=STATE_INITIALIZE && WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER && BallManager.Instance.TutorialSurvivor()){
+		if(Global.GameMode == Global.GAME_MODE_3_STRIKES && Global.Level == Global.LEVEL_TUTORIAL && m_state!=STATE_INITIALIZE && WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER && BallManager.Instance.TutorialSurvivor()){
 			WorldEngine.Instance.DialogSurvivor();
 		}
 		switch(m_state){
