@@ -138,7 +138,7 @@ public class MenusScript : StateManager
 
 	void OnFingerDown( FingerDownEvent eventfinger )
 	{
-		m_fingerDownPosition = ((FingerEvent)eventfinger).Position;
+		m_fingerDownPosition = eventfinger.Position;
 		Vector2 pos = new Vector2(m_fingerDownPosition.x, Screen.height - m_fingerDownPosition.y);
 
 		if(m_displayingSlotsHighscores)
@@ -149,7 +149,7 @@ public class MenusScript : StateManager
 
 	void OnFingerMove( FingerMotionEvent eventfinger )
 	{
-		m_fingerMovePosition = ((FingerEvent)eventfinger).Position;
+		m_fingerMovePosition = eventfinger.Position;
 		Vector2 pos = new Vector2(m_fingerMovePosition.x, Screen.height - m_fingerMovePosition.y);
 
 		if(m_displayingSlotsHighscores)
@@ -160,7 +160,7 @@ public class MenusScript : StateManager
 
 	void OnFingerUp( FingerUpEvent eventfinger )
 	{
-		m_fingerUpPosition = ((FingerEvent)eventfinger).Position;
+		m_fingerUpPosition = eventfinger.Position;
 		Vector2 pos = new Vector2(m_fingerUpPosition.x, Screen.height - m_fingerUpPosition.y);
 
 		if(m_displayingSlotsHighscores)
@@ -427,7 +427,7 @@ public class MenusScript : StateManager
 				BallManager.Instance.LoadBasic();
 				ChangeState(STATE_MENU_GAME_MODE);
 			}
-			Vector2 sizeText = FontsBitmaps.TexturedGUILabel(new Rect(posX, posY + (height - m_heightTextSmall)/2, width, height), "PLAY", Font1, m_sizeTextSmall);
+			FontsBitmaps.TexturedGUILabel(new Rect(posX, posY + (height - m_heightTextSmall)/2, width, height), "PLAY", Font1, m_sizeTextSmall);
 			
 			//button highscores
 			posY += height + height/5;
@@ -681,7 +681,7 @@ public class MenusScript : StateManager
 			
 			GUI.skin = m_skinButtonCredits;
 			
-			height = (int)((float)Screen.height/6.5f);
+			height = (int)(Screen.height/6.5f);
 			width = 5*Screen.width/6;
 			posX = (Screen.width  - width)/2;
 			posY = (int)((Screen.height/8)*1.5f);

@@ -168,9 +168,7 @@ public class Pattern : StateManager
         m_leader = null;
         for(int i = 0; i < m_followers.Count; i++)
         {
-            GameObject obj = m_followers[i];
-            GameObject.DestroyObject(obj);
-            obj = null;
+            GameObject.DestroyObject(m_followers[i]);
         }
         m_followers.RemoveRange(0, m_followers.Count);
         for (int i = 0; i < m_enemies.Length; i++)
@@ -214,12 +212,12 @@ public class Pattern : StateManager
 
     private void UpdatePositions(float _speed)
     {
-        Vector3 _prevPos = new Vector3(m_leader.transform.position.x,m_leader.transform.position.y,m_leader.transform.position.z);
+        Vector3 _prevPos = m_leader.transform.position;
         Vector3 _dirAux = m_leader.transform.InverseTransformPoint(WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position);
-        float _angle = (float)(Mathf.Atan2(_dirAux.x, _dirAux.z) * 57.29578f);
+        float _angle = Mathf.Atan2(_dirAux.x, _dirAux.z) * 57.29578f;
         Vector2 _normal = Global.AngleToNormal((_angle+90.0f) * 0.017453292f);
 
-        Vector3 _posCentral = new Vector3(m_leader.transform.position.x,m_leader.transform.position.y,m_leader.transform.position.z);
+        Vector3 _posCentral = m_leader.transform.position;
 
         switch(m_state)
         {

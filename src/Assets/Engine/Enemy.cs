@@ -286,8 +286,7 @@ public class Enemy : Actor, IUnit
 			
 			if(m_state == STATE_IDLE)
 			{		
-				Matrix4x4 localToWrldMtrx = Character.transform.localToWorldMatrix;
-				Vector3 vctr = localToWrldMtrx.MultiplyVector( Vector3.up ).normalized;
+				Vector3 vctr = Character.transform.localToWorldMatrix.MultiplyVector( Vector3.up ).normalized;
 				
 				if(vctr.y < 0.9f)
 					ChangeState(STATE_DOWN);
@@ -471,8 +470,7 @@ public class Enemy : Actor, IUnit
 				Character.collider.isTrigger = false;
 			}
 			
-			Matrix4x4 localToWrldMtrx2 = Character.transform.localToWorldMatrix;
-			Vector3 vctr2 = localToWrldMtrx2.MultiplyVector( Vector3.up ).normalized;
+			Vector3 vctr2 = Character.transform.localToWorldMatrix.MultiplyVector( Vector3.up ).normalized;
 			
 			if(vctr2.y < 0.9f)
 				ChangeState(STATE_DOWN);

@@ -501,7 +501,7 @@ public class Actor : StateManager
 		
 		//obtener la normal
 		float a = (m_yaw + 90) * Mathf.Deg2Rad;
-		Vector2 normal = (Vector2)Global.AngleToNormal(a);
+		Vector2 normal = Global.AngleToNormal(a);
 		
 		//trasladar la barra de vida segun la normal y el offset
 		int integer = m_life/100;
@@ -547,7 +547,7 @@ public class Actor : StateManager
 	
 		//obtener la normal
 		float a = (m_yaw + 90) * Mathf.Deg2Rad;
-		Vector2 normal = (Vector2)Global.AngleToNormal(a);
+		Vector2 normal = Global.AngleToNormal(a);
 		
 		Vector3 newPosition = new Vector3(positionCenter.x - normal.y * offset, positionCenter.y, positionCenter.z - normal.x * offset);
 		m_text.transform.position = newPosition;

@@ -236,8 +236,7 @@ public class BallManager : StateManager {
 		// Reads how many balls acquired
 		AmountBalls = new int[TOTAL_NUMBER_BALLS];
 		for (int i = 0; i < TOTAL_NUMBER_BALLS; i++) {
-			int amount = PlayerPrefs.GetInt("amountball"+i, 0);
-			AmountBalls[i] = amount;
+			AmountBalls[i] = PlayerPrefs.GetInt("amountball"+i, 0);
 		}
 		
 		// Price

@@ -92,8 +92,6 @@ public class EnemyManager : StateManagerNoMono{
   }
 
   public Vector3 GetInitialPositionZombie(int _type, float _angle){
-    Vector3 initialpos = new Vector3();
-
     int random = UnityEngine.Random.Range(0, m_anglesZombies.Count); //random
 
     if(_angle != -1.0f){ // direccion de movimiento desde un prize/ball
@@ -132,8 +130,7 @@ public class EnemyManager : StateManagerNoMono{
     float posx = 50.0f * Mathf.Sin(m_initialAngleZombie);
     float posz = 50.0f * Mathf.Cos(m_initialAngleZombie);
 
-    initialpos = new Vector3(posx, WorldEngine.Instance.MyGameBoard.Floor.transform.position.y, posz);
-    return initialpos;
+    return new Vector3(posx, WorldEngine.Instance.MyGameBoard.Floor.transform.position.y, posz);
   }
 
   public int GetInitialLife(int _type, int _life){
@@ -206,10 +203,10 @@ public class EnemyManager : StateManagerNoMono{
         Enemy enemy;
         if(specialmode >= 0){
           if(specialmode == 0){
-            enemy = AddEnemy(Enemy.TYPE_ENEMY_MICHAEL, 1000, speed, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), go, _money);
+            enemy = AddEnemy(Enemy.TYPE_ENEMY_MICHAEL, 1000, speed, go.transform.position, go, _money);
           }
           else{
-            enemy = AddEnemy(specialmode - 1, (int)life, speed, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), go, _money);
+            enemy = AddEnemy(specialmode - 1, life, speed, go.transform.position, go, _money);
           }
           specialmode ++;
           specialmode %= 15;
@@ -218,7 +215,7 @@ public class EnemyManager : StateManagerNoMono{
           }
         }
         else{
-          enemy = AddEnemy(_type, (int)life, speed, new Vector3(go.transform.position.x, go.transform.position.y, go.transform.position.z), go, _money);
+          enemy = AddEnemy(_type, life, speed, go.transform.position, go, _money);
         }
         pattern.AddEnemy(enemy);
       }
@@ -265,8 +262,6 @@ public class EnemyManager : StateManagerNoMono{
   }
 
   public Vector3 GetInitialPositionSurvivor(int _type, float _angle){
-    Vector3 initialpos = new Vector3();
-
     int random = UnityEngine.Random.Range(0, m_anglesSurvivors.Count);
 
     if(_angle != -1.0f){ // direccion de movimiento desde un prize/ball
@@ -291,8 +286,7 @@ public class EnemyManager : StateManagerNoMono{
     float posx = 50.0f * Mathf.Sin(m_initialAngleSurvivor);
     float posz = 50.0f * Mathf.Cos(m_initialAngleSurvivor);
 
-    initialpos = new Vector3(posx, WorldEngine.Instance.MyGameBoard.MyPlayer.transform.position.y, posz);
-    return initialpos;
+    return new Vector3(posx, WorldEngine.Instance.MyGameBoard.MyPlayer.transform.position.y, posz);
   }
 
   public bool AddSurvivor(int _type, int _scaretime, float _speed, float _angle, int _money){

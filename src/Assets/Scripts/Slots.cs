@@ -91,7 +91,7 @@ public class Slots : StateManager
 			
 			if(Mathf.Abs(WorldEngine.Instance.FingerDownPosition.y - WorldEngine.Instance.FingerUpPosition.y) < m_heightSlot / 2)
 			{
-				int X = (int)(position.x - (float)m_xIni);
+				int X = (int)(position.x - m_xIni);
 				int Y = (int)(position.y - m_yIni);
 				Y += (int)m_viewArea.y;
 				int tempSelected = Y / m_heightSlot;

@@ -80,7 +80,7 @@ public class SlotsPrize : StateManagerNoMono
 	{
 		if(m_state == STATE_RUN && m_slotsArea.Contains(position))
 		{
-			int X = (int)(position.x - (float)m_xIni);
+			int X = (int)(position.x - m_xIni);
 			int Y = (int)(position.y - m_yIni);
 
 			m_selectedSlot = m_selectedThing;

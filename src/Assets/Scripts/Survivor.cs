@@ -92,7 +92,7 @@ public class Survivor : Actor, IUnit{
 				
 		float angle = (Mathf.Atan2(character.z - nextNode.z, character.x - nextNode.x)+Mathf.PI);
 
-		Vector2 direction = (Vector2)Global.AngleToNormal(angle);
+		Vector2 direction = Global.AngleToNormal(angle);
 		
 		m_target = new Vector3(nextNode.x + (direction.y*100f),nextNode.y,nextNode.z + (direction.x*100f));
 		

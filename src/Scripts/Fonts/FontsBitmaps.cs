@@ -147,7 +147,6 @@ public class FontsBitmaps
 		if(f.material.mainTexture)
 		{
 			float x = 0f;
-			float y = 0f;
 		
 			for(int i = 0; i < s.Length; i++)
 			{

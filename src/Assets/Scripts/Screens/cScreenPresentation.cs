@@ -63,9 +63,7 @@ public class cScreenPresentation : StateManager
 							ChangeState(STATE_DISSAPEAR);
 						}
 								
-						int baseY = m_heightTitle;
-						
-						Rect r = new Rect(0, m_yIni, Screen.width, baseY);
+						Rect r = new Rect(0, m_yIni, Screen.width, m_heightTitle);
 						if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 						{
 							FontsBitmaps.TexturedGUILabel(new Rect(r.x, r.y + r.height / 2 - WorldEngine.Instance.HeightText, r.width, r.height), "Level-" + (Global.Level+1), WorldEngine.Instance.Font1, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_MIDDLE);

@@ -90,10 +90,10 @@ public class cScreenUpgrade : StateManager
 		int heightTitle = Screen.height / 12;
 		Rect rTitle = new Rect(rShop.x + rShop.width - widthTitle, rShop.y - heightTitle / 3, widthTitle, heightTitle);
 		GUI.DrawTexture(rTitle, m_backgroundTitle);
-		Vector2 w = FontsBitmaps.TexturedGUILabel(new Rect(rTitle.x + rTitle.width / 10, rTitle.y +(rTitle.height - WorldEngine.Instance.HeightText)/2-3, rTitle.width, rTitle.height), "SHOP", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_LEFT);
+		FontsBitmaps.TexturedGUILabel(new Rect(rTitle.x + rTitle.width / 10, rTitle.y +(rTitle.height - WorldEngine.Instance.HeightText)/2-3, rTitle.width, rTitle.height), "SHOP", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeText, FontsBitmaps.ALIGN_LEFT);
 		int yPos = (int)(rTitle.y + rTitle.height + WorldEngine.Instance.HeightTextTiny / 3);
 		int xPos = (int)(rTitle.x);
-		w = FontsBitmaps.TexturedGUILabel(new Rect(xPos, yPos, rTitle.width, WorldEngine.Instance.HeightTextTiny), "MONEY " + Global.Money + "$", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_RIGHT);
+		FontsBitmaps.TexturedGUILabel(new Rect(xPos, yPos, rTitle.width, WorldEngine.Instance.HeightTextTiny), "MONEY " + Global.Money + "$", WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_RIGHT);
 		yPos += (int)(4 * WorldEngine.Instance.HeightTextTiny / 3);
 		FontsBitmaps.TexturedGUILabel(new Rect(xPos, yPos, rTitle.width, WorldEngine.Instance.HeightTextTiny), "EXPERIENCE " + Global.Experience, WorldEngine.Instance.FontWhite, WorldEngine.Instance.SizeTextTiny, FontsBitmaps.ALIGN_RIGHT);
 		
@@ -129,7 +129,7 @@ public class cScreenUpgrade : StateManager
 				// Draw
 				Global.DrawRect(new Rect(rImage.x,rImage.y,rImage.width + rDescription.width, rImage.height), Color.black, 0.5f);
 				int widthLock = slotHeight - 20;
-				int lockFinal = (int)(widthLock * 4 / 5);
+				int lockFinal = widthLock * 4 / 5;
 				if(BallManager.Instance.ExperienceBalls[z] > Global.Experience)
 				{
 					GUI.DrawTexture(new Rect(xIniSlot + rImage.width - lockFinal / 2,slotY+10,lockFinal, widthLock), m_lock);				

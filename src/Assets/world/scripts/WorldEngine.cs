@@ -583,8 +583,6 @@ public class WorldEngine : StateManager
 	////////////////////////////////////////////////////////////////////////////////////////////////
 	private void UpdateTotalTime()
 	{
-		int old = TotalTime;
-
 		TotalTime -=  (int) ( Time.deltaTime * 1000); 
 	}
 
@@ -1141,7 +1139,7 @@ public class WorldEngine : StateManager
 		int posW = ( Screen.width - statrW ) / 2;
 		int posH = Screen.height / 4;
 		
-		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH + ( fsizeText - HeightText ) / 2, statrW, fsizeText ), "LOADING...", Font1, SizeText, ( (int)FontsBitmaps.ALIGN_LEFT ) );
+		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH + ( fsizeText - HeightText ) / 2, statrW, fsizeText ), "LOADING...", Font1, SizeText, FontsBitmaps.ALIGN_LEFT );
 	}
 
     ////////////////////////////////////////////////////////////////////////////////////////////////
@@ -1154,7 +1152,7 @@ public class WorldEngine : StateManager
 		int posW = ( Screen.width - statrW ) / 2;
 		int posH = (int)( ( Screen.height - ( 2 * m_heightBigText ) ) / 2 );
 		
-		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH, statrW, m_heightBigText ), "LEVEL " + ( Global.Level + 1 ), Font1, m_sizeBigText, ( (int)FontsBitmaps.ALIGN_LEFT ) );
+		FontsBitmaps.TexturedGUILabel( new Rect( posW, posH, statrW, m_heightBigText ), "LEVEL " + ( Global.Level + 1 ), Font1, m_sizeBigText, FontsBitmaps.ALIGN_LEFT );
 	}
 
     ////////////////////////////////////////////////////////////////////////////////////////////////
@@ -1215,7 +1213,7 @@ public class WorldEngine : StateManager
     				ChangeState( STATE_PRESENTATION );
 				}
 				
-				FontsBitmaps.TexturedGUILabel( new Rect( BRect.x, BRect.y + ( BRect.height - WorldEngine.Instance.HeightTextSmall ) / 2, BRect.width, BRect.height ), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, ( (int) FontsBitmaps.ALIGN_LEFT ) );
+				FontsBitmaps.TexturedGUILabel( new Rect( BRect.x, BRect.y + ( BRect.height - WorldEngine.Instance.HeightTextSmall ) / 2, BRect.width, BRect.height ), "NEXT", WorldEngine.Instance.Font1, WorldEngine.Instance.SizeTextSmall, FontsBitmaps.ALIGN_LEFT );
 				
 				break;
 				
@@ -1268,7 +1266,7 @@ public class WorldEngine : StateManager
 						int posW = Screen.width - fsize;
 						int posH = Global.AdvertisingSpace + ( ( 2 * Screen.height ) / 3 ) - ( fsize / 2 );
 						
-						FontsBitmaps.TexturedGUITextArea( new Rect( posW, posH, fsize, fsize ), "SELECT " + ( 10 - m_myTargetedEnemies.Count ) + " TARGETS", Font1, SizeTextTiny, ( (int)FontsBitmaps.ALIGN_MIDDLE ), Color.yellow );
+						FontsBitmaps.TexturedGUITextArea( new Rect( posW, posH, fsize, fsize ), "SELECT " + ( 10 - m_myTargetedEnemies.Count ) + " TARGETS", Font1, SizeTextTiny, FontsBitmaps.ALIGN_MIDDLE, Color.yellow );
 					}
 				}
 				

@@ -131,7 +131,7 @@ public class SlotsHighscores : StateManager
 
 				inside_slots_y += (int)m_viewArea.y ;
 
-				int index = (int)(inside_slots_y/m_heightSlot) ;
+				int index = inside_slots_y/m_heightSlot ;
 			}
 		}
 	}
