@@ -306,10 +306,10 @@ public class MenusScript : StateManager
 
 	void ReleaseMemory()
 	{
-		GameObject gg = GameObject.FindGameObjectWithTag ("FingerGesturesTag");
-		if(gg != null)
+		GameObject fingerGestures = GameObject.FindGameObjectWithTag ("FingerGesturesTag");
+		if(fingerGestures != null)
 		{	Debug.Log("MenuScript::ReleaseMemory::DESTROYED FINGER GESTURES");
-			GameObject.DestroyObject(gg);		
+			GameObject.DestroyObject(fingerGestures);		
 		}
 		
 		Debug.Log("MenuScript::ReleaseMemory::RELEASED MEMORY!!!!!!!!!!!!!!!!!!!!!!");

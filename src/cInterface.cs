@@ -276,15 +276,15 @@ public class cInterface : StateManager
 		GameObject dialogObject = (GameObject)Instantiate(WorldEngine.Instance.dialog);
 		m_dialog = dialogObject.GetComponent<Dialog>();
 		
-		int posYDialog = Screen.height / 7;
+		int heightDialog = Screen.height / 7;
 		
 		if(Global.GameMode == Global.GAME_MODE_3_STRIKES)
 		{
-			m_dialog.Init(Dialog.DIALOG_LEVEL_BEGIN, Global.Level, Screen.width, posYDialog);
+			m_dialog.Init(Dialog.DIALOG_LEVEL_BEGIN, Global.Level, Screen.width, heightDialog);
 		}
 		else
 		{
-			m_dialog.Init(Dialog.DIALOG_SURVIVAL, Global.Level, Screen.width, posYDialog);
+			m_dialog.Init(Dialog.DIALOG_SURVIVAL, Global.Level, Screen.width, heightDialog);
 		}
 		
 		if(m_dialog.Data == null)
@@ -299,9 +299,9 @@ public class cInterface : StateManager
 		GameObject dialogObject = (GameObject)Instantiate(WorldEngine.Instance.dialog);
 		m_dialog = dialogObject.GetComponent<Dialog>();
 		
-		int posYDialog = Screen.height / 6;
+		int heightDialog = Screen.height / 6;
 		
-		m_dialog.Init(Dialog.DIALOG_SURVIVOR, Global.Level, Screen.width, posYDialog);
+		m_dialog.Init(Dialog.DIALOG_SURVIVOR, Global.Level, Screen.width, heightDialog);
 		
 		if(m_dialog.Data == null)
 		{
@@ -315,9 +315,9 @@ public class cInterface : StateManager
 		GameObject dialogObject = (GameObject)Instantiate(WorldEngine.Instance.dialog);
 		m_dialog = dialogObject.GetComponent<Dialog>();
 		
-		int posYDialog = Screen.height / 6;
+		int heightDialog = Screen.height / 6;
 		
-		m_dialog.Init(Dialog.DIALOG_BALL_EXTRA, Global.Level, Screen.width, posYDialog);
+		m_dialog.Init(Dialog.DIALOG_BALL_EXTRA, Global.Level, Screen.width, heightDialog);
 		
 		if(m_dialog.Data == null)
 		{
@@ -331,9 +331,9 @@ public class cInterface : StateManager
 		GameObject dialogObject = (GameObject)Instantiate(WorldEngine.Instance.dialog);
 		m_dialog = dialogObject.GetComponent<Dialog>();
 		
-		int posYDialog = Screen.height / 6;
+		int heightDialog = Screen.height / 6;
 		
-		m_dialog.Init(Dialog.DIALOG_BALL_GUIDED, Global.Level, Screen.width, posYDialog);
+		m_dialog.Init(Dialog.DIALOG_BALL_GUIDED, Global.Level, Screen.width, heightDialog);
 		
 		if(m_dialog.Data == null)
 		{
@@ -848,39 +848,39 @@ public class cInterface : StateManager
 			y = (int)(_yIni + WorldEngine.Instance.HeightTextTiny);
 		}
 		
-		Vector2 vThree = WorldEngine.Instance.MyGameBoard.EnemyManager.GetInfoEnemyFaced();
-		if(vThree.x != 0 || vThree.y != 0)
+		Vector2 infoEnemyFaced = WorldEngine.Instance.MyGameBoard.EnemyManager.GetInfoEnemyFaced();
+		if(infoEnemyFaced.x != 0 || infoEnemyFaced.y != 0)
 		{
 			Rect faceZombie = new Rect(_xIni, y, m_sizeAreaInfo, m_sizeAreaInfo);
 			
 			
 			GUI.DrawTexture(new Rect(faceZombie.x, faceZombie.y, faceZombie.width, faceZombie.height + faceZombie.height/5), m_panelZombie);
-			GUI.DrawTexture(new Rect(faceZombie.x + faceZombie.width/10, faceZombie.y + faceZombie.height/10, faceZombie.width - faceZombie.width/5, faceZombie.height - faceZombie.height/6), m_zombiesTextures[(int)vThree.x]);
+			GUI.DrawTexture(new Rect(faceZombie.x + faceZombie.width/10, faceZombie.y + faceZombie.height/10, faceZombie.width - faceZombie.width/5, faceZombie.height - faceZombie.height/6), m_zombiesTextures[(int)infoEnemyFaced.x]);
 			
 			int size = m_sizeAreaInfo/6;
 			//Lifes
 			int xHearts;
-			if(vThree.y <= 5)
-				xHearts = _xIni + (int)((m_sizeAreaInfo/2) - ((vThree.y/2) * size));
+			if(infoEnemyFaced.y <= 5)
+				xHearts = _xIni + (int)((m_sizeAreaInfo/2) - ((infoEnemyFaced.y/2) * size));
 			else
 				xHearts = _xIni;
 			
 			int yHearts = y + m_sizeAreaInfo;
-			int count = 0;
+			int offsetYHearts = 0;
 			
-			if(vThree.y/5 > 1)
+			if(infoEnemyFaced.y/5 > 1)
 			{
 				GUI.DrawTexture(new Rect(_xIni, yHearts + size, m_sizeAreaInfo, size), m_black);
 			}
 			
-			for(int i = 0; i < vThree.y; i++)
+			for(int i = 0; i < infoEnemyFaced.y; i++)
 			{
 				if(i % 5 == 0 && i != 0)
 				{
-					count += size;
+					offsetYHearts += size;
 					xHearts = _xIni;
 				}
-				Rect rectHeart = new Rect(xHearts, yHearts + count, size, size);
+				Rect rectHeart = new Rect(xHearts, yHearts + offsetYHearts, size, size);
 				GUI.DrawTexture(rectHeart, m_heart);
 				xHearts += size;
 			}

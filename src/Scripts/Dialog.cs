@@ -294,25 +294,25 @@ public class Dialog : StateManager
 	}
 	public void SetUpAlign()
 	{	
-		int adWidth = Screen.height/m_heightDialog;
+		int dialogRows = Screen.height/m_heightDialog;
 		switch(m_align)
 		{
 		case ALIGN_BOTTOM:
 		{
 			m_xIni = 0;
-			m_yIni = Global.AdvertisingSpace + (7*adWidth/10) * m_heightDialog;
+			m_yIni = Global.AdvertisingSpace + (7*dialogRows/10) * m_heightDialog;
 			break;
 		}
 		case ALIGN_TOP:
 		{
 			m_xIni=0;
-			m_yIni=Global.AdvertisingSpace + (2*adWidth/10) * m_heightDialog;
+			m_yIni=Global.AdvertisingSpace + (2*dialogRows/10) * m_heightDialog;
 			break;
 		}
 		case ALIGN_CENTER:
 		{
 			m_xIni=0;
-			m_yIni=Global.AdvertisingSpace + (4*adWidth/10) * m_heightDialog;
+			m_yIni=Global.AdvertisingSpace + (4*dialogRows/10) * m_heightDialog;
 			break;
 		}
 		}
@@ -475,9 +475,9 @@ public class Dialog : StateManager
 	private void RenderButtons()
 	{
 		/*Boton NEXT*/
-		int adSpace=m_widthDialog-2*m_heightDialog;
+		int textAreaWidth=m_widthDialog-2*m_heightDialog;
 		int buttonWidth=m_heightDialog;
-		int buttonXIni=m_heightDialog+(adSpace-buttonWidth)/2;
+		int buttonXIni=m_heightDialog+(textAreaWidth-buttonWidth)/2;
 		
 		if(m_skippable)
 		{
@@ -677,41 +677,41 @@ public class Dialog : StateManager
 				}
 			}
 			RenderShadow();
-			int costAdd=1;
-			int costAdd2=5;
+			int frameMargin=1;
+			int portraitMargin=5;
 			GUI.DrawTexture(new Rect(m_xIni, m_yIni, m_widthDialog, m_heightDialog), m_baseDialog);
 			if(m_windowTexture1 != null)
 			{
 				if(m_active == 1)
 				{
-					GUI.DrawTexture(new Rect(m_xIni+costAdd, m_yIni+costAdd, m_heightDialog-costAdd*2, m_heightDialog-costAdd*2), m_selectedCharacter);
+					GUI.DrawTexture(new Rect(m_xIni+frameMargin, m_yIni+frameMargin, m_heightDialog-frameMargin*2, m_heightDialog-frameMargin*2), m_selectedCharacter);
 				}
 				else
 				{
-					GUI.DrawTexture(new Rect(m_xIni+costAdd*2, m_yIni+costAdd*2, m_heightDialog-costAdd*2, m_heightDialog-costAdd*2), m_baseCharacter);
+					GUI.DrawTexture(new Rect(m_xIni+frameMargin*2, m_yIni+frameMargin*2, m_heightDialog-frameMargin*2, m_heightDialog-frameMargin*2), m_baseCharacter);
 				}
 				GUI.DrawTexture(new Rect(
-					m_xIni+costAdd2, 
-					m_yIni+costAdd2, 
-					m_heightDialog-2*costAdd2, 
-					m_heightDialog-2*costAdd2), 
+					m_xIni+portraitMargin, 
+					m_yIni+portraitMargin, 
+					m_heightDialog-2*portraitMargin, 
+					m_heightDialog-2*portraitMargin), 
 					m_windowTexture1);
 			}
 			if(m_windowTexture2 != null)
 			{
 				if(m_active == 2)
 				{
-					GUI.DrawTexture(new Rect(m_xIni+m_widthDialog-m_heightDialog+costAdd, m_yIni+costAdd, m_heightDialog-costAdd*2, m_heightDialog-costAdd*2), m_selectedCharacter);
+					GUI.DrawTexture(new Rect(m_xIni+m_widthDialog-m_heightDialog+frameMargin, m_yIni+frameMargin, m_heightDialog-frameMargin*2, m_heightDialog-frameMargin*2), m_selectedCharacter);
 				}
 				else
 				{
-					GUI.DrawTexture(new Rect(m_xIni+m_widthDialog-m_heightDialog+costAdd, m_yIni+costAdd, m_heightDialog-costAdd*2, m_heightDialog-costAdd*2), m_baseCharacter);
+					GUI.DrawTexture(new Rect(m_xIni+m_widthDialog-m_heightDialog+frameMargin, m_yIni+frameMargin, m_heightDialog-frameMargin*2, m_heightDialog-frameMargin*2), m_baseCharacter);
 				}
 				GUI.DrawTexture(new Rect(
-					m_xIni+m_widthDialog-m_heightDialog+costAdd2, 
-					m_yIni+costAdd2, 
-					m_heightDialog-2*costAdd2, 
-					m_heightDialog-2*costAdd2), 
+					m_xIni+m_widthDialog-m_heightDialog+portraitMargin, 
+					m_yIni+portraitMargin, 
+					m_heightDialog-2*portraitMargin, 
+					m_heightDialog-2*portraitMargin), 
 					m_windowTexture2);
 			}
 			

@@ -67,11 +67,11 @@ public class RadarMine : FrameSprite
 		float height = _height/2;
 		
 		Vector3 positionPlayer = WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position;
-		Vector3 positionEnemy = m_mine.Character.transform.position;
+		Vector3 positionMine = m_mine.Character.transform.position;
 		
 		/*Calculate x and z from the relative position of the Mine to the Player*/
-		float z = (positionEnemy.x - positionPlayer.x)/50 * width;
-		float x = (positionEnemy.z - positionPlayer.z)/50 * height;
+		float z = (positionMine.x - positionPlayer.x)/50 * width;
+		float x = (positionMine.z - positionPlayer.z)/50 * height;
 		
 		/*Change 2D coordinates to cartesian coordinates using the inclination of the player looking at*/
 		float angle = (WorldEngine.Instance.MyGameBoard.MyPlayer.RotationAngle + 90) * Mathf.Deg2Rad;

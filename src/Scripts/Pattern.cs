@@ -213,8 +213,8 @@ public class Pattern : StateManager
     private void UpdatePositions(float _speed)
     {
         Vector3 _prevPos = m_leader.transform.position;
-        Vector3 _dirAux = m_leader.transform.InverseTransformPoint(WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position);
-        float _angle = Mathf.Atan2(_dirAux.x, _dirAux.z) * 57.29578f;
+        Vector3 _playerLocal = m_leader.transform.InverseTransformPoint(WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position);
+        float _angle = Mathf.Atan2(_playerLocal.x, _playerLocal.z) * 57.29578f;
         Vector2 _normal = Global.AngleToNormal((_angle+90.0f) * 0.017453292f);
 
         Vector3 _posCentral = m_leader.transform.position;

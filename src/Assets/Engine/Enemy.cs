@@ -286,9 +286,9 @@ public class Enemy : Actor, IUnit
 			
 			if(m_state == STATE_IDLE)
 			{		
-				Vector3 vctr = Character.transform.localToWorldMatrix.MultiplyVector( Vector3.up ).normalized;
+				Vector3 characterUp = Character.transform.localToWorldMatrix.MultiplyVector( Vector3.up ).normalized;
 				
-				if(vctr.y < 0.9f)
+				if(characterUp.y < 0.9f)
 					ChangeState(STATE_DOWN);
 			}
 			
@@ -470,9 +470,9 @@ public class Enemy : Actor, IUnit
 				Character.collider.isTrigger = false;
 			}
 			
-			Vector3 vctr2 = Character.transform.localToWorldMatrix.MultiplyVector( Vector3.up ).normalized;
+			Vector3 characterUpFrozen = Character.transform.localToWorldMatrix.MultiplyVector( Vector3.up ).normalized;
 			
-			if(vctr2.y < 0.9f)
+			if(characterUpFrozen.y < 0.9f)
 				ChangeState(STATE_DOWN);
 			
 			if(m_state == STATE_FROZEN)

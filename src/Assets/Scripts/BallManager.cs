@@ -329,14 +329,14 @@ public class BallManager : StateManager {
 	
 	public string GetTitleBall(int _ball)
 	{
-		string[] customized = m_textBalls[_ball].Split(new char[]{','});
-		return customized[0];
+		string[] parts = m_textBalls[_ball].Split(new char[]{','});
+		return parts[0];
 	}
 	
 	public string GetDescriptionBall(int _ball)
 	{
-		string[] customized = m_textBalls[_ball].Split(new char[]{','});
-		return customized[1];
+		string[] parts = m_textBalls[_ball].Split(new char[]{','});
+		return parts[1];
 	}
 	
 	// Delete all data saved

@@ -156,10 +156,10 @@ public class LevelSelector : StateManager {
 			
 			m_timeAcum+=Time.deltaTime;
 			if(m_timeAcum<5.0f){
-				Vector2 colitionPoint = m_initialPosition + m_normalDirection*(m_distance*m_timeAcum/5.0f);
-				RenderPath(colitionPoint);
+				Vector2 girlPosition = m_initialPosition + m_normalDirection*(m_distance*m_timeAcum/5.0f);
+				RenderPath(girlPosition);
 				m_destination.Render(m_targetPosition.x,m_targetPosition.y);
-				m_girl.Render(colitionPoint.x,colitionPoint.y+sizeFinger/8);
+				m_girl.Render(girlPosition.x,girlPosition.y+sizeFinger/8);
 			}else{
 				ChangeState(STATE_TITLE);
 			}

@@ -162,10 +162,10 @@ public class Slots : StateManager
 				
 				int sizeTextureDamageX = m_widthSlot/5;
 				int cruceX = 0;
-				int damagex = auxY - sizeTextureDamageX - sizeTextureDamageX / 3;
+				int damageY = auxY - sizeTextureDamageX - sizeTextureDamageX / 3;
 				for(j = 0; j < damageAmount; j++)
 				{
-					Rect positionTextureDamage = new Rect(cruceX, damagex, sizeTextureDamageX, sizeTextureDamageX);
+					Rect positionTextureDamage = new Rect(cruceX, damageY, sizeTextureDamageX, sizeTextureDamageX);
 					GUI.DrawTexture(positionTextureDamage, m_interface.m_heart);
 					cruceX += sizeTextureDamageX;
 				}

@@ -87,14 +87,14 @@ public class Survivor : Actor, IUnit{
 	
 	#region Functions
 	public void Escape(){
-		Vector3 nextNode = Character.transform.position;
-		Vector3 character = WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position;
+		Vector3 position = Character.transform.position;
+		Vector3 playerPosition = WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position;
 				
-		float angle = (Mathf.Atan2(character.z - nextNode.z, character.x - nextNode.x)+Mathf.PI);
+		float angle = (Mathf.Atan2(playerPosition.z - position.z, playerPosition.x - position.x)+Mathf.PI);
 
 		Vector2 direction = Global.AngleToNormal(angle);
 		
-		m_target = new Vector3(nextNode.x + (direction.y*100f),nextNode.y,nextNode.z + (direction.x*100f));
+		m_target = new Vector3(position.x + (direction.y*100f),position.y,position.z + (direction.x*100f));
 		
 		ChangeState(STATE_ESCAPE);	
 	}

@@ -19,20 +19,20 @@ public class FontsBitmaps
 		do
 		{
 			string auxString = string.Empty;
-			float l = 0f;
+			float lineWidth = 0f;
 			do
 			{
 				if (index < words.Length)
 				{
-					 l = FontsBitmaps.TexturedGUILabelSize(auxString + words[index] + " ", f, scale);
+					 lineWidth = FontsBitmaps.TexturedGUILabelSize(auxString + words[index] + " ", f, scale);
 		
-					 if (l < r1.width || auxString.Length == 0)
+					 if (lineWidth < r1.width || auxString.Length == 0)
 					 {
 						auxString = auxString + words[index] + " ";
 						index ++;
 					 }
 				}
-			}while((l < r1.width) && (index < words.Length));
+			}while((lineWidth < r1.width) && (index < words.Length));
 		
 			Vector2 v2 = FontsBitmaps.TexturedGUILabelBackground(new Rect(r1.x, r1.y + acumUp, r1.width, r1.height), auxString, f, scale, align, _color);
 			acumUp += (int)(v2.y + 2f);

@@ -145,7 +145,7 @@ public class SlotsHighscores : StateManager
 
 		int i = 0 ;
 		int y = 0 ;
-		Rect temp ;
+		Rect slotRect ;
 		
 		// Dibujando Textos
 		GUI.BeginScrollView (m_slotsArea, m_scrollPosition, m_viewArea) ;
@@ -153,18 +153,18 @@ public class SlotsHighscores : StateManager
 			m_itemsHeight = m_slots.Count*m_heightSlot ;
 			for (i=0; i<m_slots.Count; i++)
 			{
-				temp = new Rect (5, y, m_widthSlot-10, m_heightSlot-5) ;
+				slotRect = new Rect (5, y, m_widthSlot-10, m_heightSlot-5) ;
 
 				// Dibujando el slot
-				GUI.Button (temp, string.Empty) ;
-				GUI.DrawTexture (temp, MenusScript.Instance.m_highscoreEntry) ;
+				GUI.Button (slotRect, string.Empty) ;
+				GUI.DrawTexture (slotRect, MenusScript.Instance.m_highscoreEntry) ;
 
 				y += m_heightSlot ;
 
 				// Dibujando texto
-				FontsBitmaps.TexturedGUILabel (new Rect (temp.x+10, temp.y+(temp.height-MenusScript.Instance.HeightTextSmall)/2, temp.width, temp.height), (i+1)+". "+m_slots[i].Name, MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, FontsBitmaps.ALIGN_LEFT) ;
+				FontsBitmaps.TexturedGUILabel (new Rect (slotRect.x+10, slotRect.y+(slotRect.height-MenusScript.Instance.HeightTextSmall)/2, slotRect.width, slotRect.height), (i+1)+". "+m_slots[i].Name, MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, FontsBitmaps.ALIGN_LEFT) ;
 
-				FontsBitmaps.TexturedGUILabel (new Rect (temp.x, temp.y+(temp.height-MenusScript.Instance.HeightTextSmall)/2, temp.width-10, temp.height),m_slots[i].Money.ToString (), MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, FontsBitmaps.ALIGN_RIGHT) ;
+				FontsBitmaps.TexturedGUILabel (new Rect (slotRect.x, slotRect.y+(slotRect.height-MenusScript.Instance.HeightTextSmall)/2, slotRect.width-10, slotRect.height),m_slots[i].Money.ToString (), MenusScript.Instance.FontWhite, MenusScript.Instance.SizeTextSmall, FontsBitmaps.ALIGN_RIGHT) ;
 
 			}
 		}
