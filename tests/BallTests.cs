@@ -39,7 +39,7 @@ public class BallTests
 	{
 		Host host = Game.Story(1, "tutorialShop", 1, "tutorialBallExtra", 1, "tutorialBallGuided", 1, "unlockball" + _ball, 1, "amountball" + _ball, _amount);
 		Game.Play(host);
-		JobTests.Face(host);
+		PlayTests.Face(host);
 		Game.Press(host, _label + " " + _amount);
 		return host;
 	}
@@ -52,13 +52,13 @@ public class BallTests
 		host.Drag(240, 700, 240, 300);
 		host.Frames(10);
 		host.Click(240, 300);
-		JobTests.Until(host, () => Object.FindObjectsOfType(typeof(Ball)).Length == 3, 30);
+		PlayTests.Until(host, () => Object.FindObjectsOfType(typeof(Ball)).Length == 3, 30);
 
 		// ICE: the wave it reaches slides back and stands frozen, twice; the next ball still reaches it
 		host = Picked(BallManager.BALL_ICE, 2, "ICE");
 		for(int i = 0; i < 2; i++)
 		{
-			JobTests.Wait(host, () => WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER, 300);
+			PlayTests.Wait(host, () => WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER, 300);
 			float near = Nearest();
 			host.Drag(240, 700, 240, 300);
 			host.Frames(150);
@@ -67,10 +67,10 @@ public class BallTests
 		float frozen = Nearest();
 		host.Frames(90);
 		Assert.True(Nearest() >= frozen);
-		JobTests.Wait(host, () => WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER, 300);
+		PlayTests.Wait(host, () => WorldEngine.Instance.MyCamera.Mode == CCamera.MODE_PLAYER, 300);
 		Game.Press(host, "NORMAL 15");
 		host.Drag(240, 700, 240, 300);
-		JobTests.Until(host, () => ZombieTests.Zombies().Length < 6, 300);
+		PlayTests.Until(host, () => ZombieTests.Zombies().Length < 6, 300);
 
 		// GUIDED: the drag picks the zombies it passes over, from the left of the wave to its right, and ends
 		// off the wave; the ball knocks them down
@@ -78,6 +78,6 @@ public class BallTests
 		Dictionary<Enemy, Vector2> seen = OnScreen();
 		Enemy left = seen.Keys.OrderBy(z => seen[z].x).First(), right = seen.Keys.OrderBy(z => seen[z].x).Last();
 		host.Drag(240, 700, seen[left].x, seen[left].y, seen[right].x, seen[right].y - 80, seen[right].x, seen[right].y, 420, 450);
-		JobTests.Until(host, () => left.Life < 100 && right.Life < 100, 200);
+		PlayTests.Until(host, () => left.Life < 100 && right.Life < 100, 200);
 	}
 }

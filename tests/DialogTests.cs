@@ -23,10 +23,10 @@ public class DialogTests
 	public void ALastLineThatGoesOnClosesTheDialog()
 	{
 		Host host = Begin(string.Format(LINE, 0, "Here they come."), string.Format(LINE, 1, "Go!"));
-		JobTests.Until(host, () => Game.Shows(host, "HERE THEY COME."));
-		List<string> log = JobTests.Log();
+		PlayTests.Until(host, () => Game.Shows(host, "HERE THEY COME."));
+		List<string> log = PlayTests.Log();
 		Game.Press(host, "NEXT");
-		JobTests.Until(host, () => WorldEngine.Instance.State == WorldEngine.STATE_RUN);
+		PlayTests.Until(host, () => WorldEngine.Instance.State == WorldEngine.STATE_RUN);
 		Engine.Output = System.Console.WriteLine;
 		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
 	}
@@ -36,7 +36,7 @@ public class DialogTests
 	{
 		string word = new string('W', 60);
 		Host host = Begin(string.Format(LINE, 0, "A " + word + " came."));
-		Task<bool> drawn = Task.Run(() => JobTests.Wait(host, () => Game.Shows(host, word), 90));
+		Task<bool> drawn = Task.Run(() => PlayTests.Wait(host, () => Game.Shows(host, word), 90));
 		Assert.True(await Task.WhenAny(drawn, Task.Delay(30000)) == drawn, "the dialog hung");
 		Assert.True(await drawn && Game.Shows(host, "A") && Game.Shows(host, "CAME."));
 	}

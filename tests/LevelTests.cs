@@ -43,7 +43,7 @@ public class LevelTests
 		enemies.StopPatterns();
 		host.Frames(15);
 		enemies.ApplyExplosion(enemies.Patterns[0].Leader.transform.position, BallManager.EXPLOSION_DAMAGE_NUCLEAR, 50, Ball.FORCE_BLAST);
-		JobTests.Until(host, () => Game.Shows(host, "EXIT"));
+		PlayTests.Until(host, () => Game.Shows(host, "EXIT"));
 		Game.Skip(host);
 		return host;
 	}
@@ -53,9 +53,9 @@ public class LevelTests
 	public void TheLastLevelWonGoesOnToTheCredits()
 	{
 		Host host = WonTheLastLevel();
-		JobTests.Until(host, () => WorldEngine.Instance.DialogEngine == null);
+		PlayTests.Until(host, () => WorldEngine.Instance.DialogEngine == null);
 		Game.Press(host, "NEXT");
-		JobTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "ALEX MORGAN"));
+		PlayTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "ALEX MORGAN"));
 	}
 
 	// The last level won and left by EXIT: CONTINUE opens the map at that level
@@ -65,11 +65,11 @@ public class LevelTests
 		Host host = WonTheLastLevel();
 		Game.Press(host, "NEXT");
 		Game.Press(host, "EXIT");
-		JobTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "CREDITS"));
+		PlayTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "CREDITS"));
 		Game.Press(host, "PLAY");
 		Game.Press(host, "STORY");
 		Game.Press(host, "CONTINUE");
-		JobTests.Until(host, () => Game.Shows(host, "RIVERSIDE"));
+		PlayTests.Until(host, () => Game.Shows(host, "RIVERSIDE"));
 		Assert.True(Game.Shows(host, "Level-2"));
 	}
 
@@ -86,7 +86,7 @@ public class LevelTests
 			WorldEngine.Instance.levelsData[1] = new TextAsset("Level1", "<level level=\"1\" experience=\"1000\" balls=\"15\">"
 				+ "<zombie type=\"2\" pattern=\"0\" movement=\"0\" number=\"3\" distance=\"2.5\" speed=\"1.5\" money=\"100\" timeout=\"0.5\"/>"
 				+ "<survivor type=\"0\" scare=\"5\" speed=\"2.5\" money=\"200\" timeout=\"1.5\"/></level>");
-			JobTests.Until(host, () => WorldEngine.Instance.State == WorldEngine.STATE_UPGRADE);
+			PlayTests.Until(host, () => WorldEngine.Instance.State == WorldEngine.STATE_UPGRADE);
 			Zombie zombie = GameLevelManager.Instance.Zombies[0];
 			Survivior survivor = GameLevelManager.Instance.Survivors[0];
 			Assert.Equal(new float[] { 2.5f, 1.5f, 0.5f, 2.5f, 1.5f }, new float[] { zombie.Distance, zombie.Speed, zombie.Timeout, survivor.Speed, survivor.Timeout });

@@ -29,9 +29,9 @@ public class MenuRulesTests
 	public void BackFromTheMapToTheMainMenuKeepsNoPageUnderIt()
 	{
 		Host host = Game.Story(1, "tutorialShop", 1);
-		List<string> log = JobTests.Log();
+		List<string> log = PlayTests.Log();
 		Game.Press(host, "BACK");
-		JobTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "RIVERSIDE"));
+		PlayTests.Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "RIVERSIDE"));
 		Engine.Output = Console.WriteLine;
 		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
 		Game.Press(host, "BACK");

@@ -14,12 +14,12 @@ public class ScoreTests
 		Game.Skip(host);
 		Game.Press(host, "[m_ballsTextures_6]");
 		Game.Play(host);
-		JobTests.Face(host);
+		PlayTests.Face(host);
 		Game.Press(host, "NUCLEAR 1");
-		JobTests.ThrowAndPress(host);
-		JobTests.Until(host, () => Game.Shows(host, "STRIKE X3"));
+		PlayTests.ThrowAndPress(host);
+		PlayTests.Until(host, () => Game.Shows(host, "STRIKE X3"));
 		Assert.Equal(1, Global.Strikes);
-		JobTests.Until(host, () => host.ScreenLines().Any(l => l.StartsWith("text \"PRESS FOR PRIZE")));
+		PlayTests.Until(host, () => host.ScreenLines().Any(l => l.StartsWith("text \"PRESS FOR PRIZE")));
 		Assert.Equal(5000 - 600 + 10 * 50 + 2 * 50, Global.Money);
 	}
 
@@ -37,7 +37,7 @@ public class ScoreTests
 			face.AddEnemyKnocked(50, 7, 100);
 		}
 		face.ReportFinalScore(5, 50, 7);
-		JobTests.Until(host, () =>
+		PlayTests.Until(host, () =>
 		{
 			string big = host.ScreenLines().FirstOrDefault(l => l.StartsWith("picture m_ballsTextures_2 "));
 			return big != null && host.ScreenLines().Any(l => l.StartsWith("text \"PRESS FOR PRIZE"))

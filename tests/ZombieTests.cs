@@ -18,10 +18,10 @@ public class ZombieTests
 	// Faces the wave and throws a normal ball straight ahead; waits for its run to end
 	private static void Throw(Host _host)
 	{
-		JobTests.Face(_host);
+		PlayTests.Face(_host);
 		_host.Drag(240, 700, 240, 300);
-		JobTests.Wait(_host, () => WorldEngine.Instance.MyGameBoard.MyBall != null, 60);
-		JobTests.Wait(_host, () => WorldEngine.Instance.MyGameBoard.MyBall == null, 200);
+		PlayTests.Wait(_host, () => WorldEngine.Instance.MyGameBoard.MyBall != null, 60);
+		PlayTests.Wait(_host, () => WorldEngine.Instance.MyGameBoard.MyBall == null, 200);
 	}
 
 	private static Host Running()
@@ -64,7 +64,7 @@ public class ZombieTests
 	{
 		Host host = Running();
 		BallManager.Instance.AmountBalls[BallManager.BALL_NORMAL] = 0;
-		JobTests.Face(host);
+		PlayTests.Face(host);
 		host.Drag(240, 700, 240, 300);
 		host.Frames(30);
 		Assert.Null(WorldEngine.Instance.MyGameBoard.MyBall);

@@ -1,4 +1,4 @@
-// One test a job of ../shared/JOBS.md, played through play's Host as a player would (taps, drags, keys, waits),
+// One test for each thing the game does, played through play's Host as a player would (taps, drags, keys, waits),
 // each with a PlayerPrefs file of its own. The game reaches the highscores stand-in through http_proxy, which the
 // engine stand-in's WWW reads once, at its first request: so it is set when the test assembly loads, to a port
 // where the highscores tests start their server (nothing listens there otherwise: no server); loopback itself goes direct.
@@ -15,7 +15,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class PlayTests
 {
 	private static readonly int s_port = FreePort();
 
@@ -89,7 +89,7 @@ public class JobTests
 		return Game.Shows(_host, "HIGHSCORES") && Game.Shows(_host, "CREDITS");
 	}
 
-	// Job 1: the logo, then the main menu
+	// The logo, then the main menu
 	[Fact]
 	public void TheLogoThenTheMainMenu()
 	{
@@ -103,7 +103,7 @@ public class JobTests
 		Assert.DoesNotContain(host.ScreenLines(), l => l.StartsWith("picture m_imageLogo"));
 	}
 
-	// Job 2: the main menu's sound button, store buttons and version
+	// The main menu's sound button, store buttons and version
 	[Fact]
 	public void TheMainMenusSoundStoresAndVersion()
 	{
@@ -126,7 +126,7 @@ public class JobTests
 		Assert.True(OnMain(host));
 	}
 
-	// Job 3: Escape goes back through the pages, then EXIT? YES quits
+	// Escape goes back through the pages, then EXIT? YES quits
 	[Fact]
 	public void EscapeGoesBackThenExitQuits()
 	{
@@ -146,7 +146,7 @@ public class JobTests
 		Assert.True(host.Finished);
 	}
 
-	// Job 4: STORY without progress (the story picture, NEXT, the map); SURVIVAL loads the game
+	// STORY without progress (the story picture, NEXT, the map); SURVIVAL loads the game
 	[Fact]
 	public void StoryShowsTheStoryThenTheMapAndSurvivalLoadsTheGame()
 	{
@@ -163,7 +163,7 @@ public class JobTests
 		Assert.Equal(Global.GAME_MODE_SURVIVAL, Global.GameMode);
 	}
 
-	// Job 5: the map walks the girl to the next city and PLAY loads that level
+	// The map walks the girl to the next city and PLAY loads that level
 	[Fact]
 	public void TheMapWalksToTheNextCityAndPlaysIt()
 	{
@@ -183,7 +183,7 @@ public class JobTests
 		Assert.Equal(1, Global.Level);
 	}
 
-	// Job 6: the highscores table fetched from the server, scrolled by its arrows and a drag; no server, no table;
+	// The highscores table fetched from the server, scrolled by its arrows and a drag; no server, no table;
 	// left before the answer, a game still loads
 	[Fact]
 	public void HighscoresShowTheServersTableAndScroll()
@@ -222,7 +222,7 @@ public class JobTests
 		Until(host, () => Engine.CurrentScene == "Engine" && State == WorldEngine.STATE_UPGRADE);
 	}
 
-	// Job 7: the credits' four entries open their pages
+	// The credits' four entries open their pages
 	[Fact]
 	public void CreditsOpenTheirPages()
 	{
@@ -303,7 +303,7 @@ public class JobTests
 		Assert.Equal(WorldEngine.STATE_WIN, State);
 	}
 
-	// Job 8: the shop (its loading from the map is job 5's): its tutorial, money and experience, unlock and buy, BACK to the map
+	// The shop (its loading from the map is tested with the map): its tutorial, money and experience, unlock and buy, BACK to the map
 	[Fact]
 	public void TheShopUnlocksAndSellsThenGoesBackToTheMap()
 	{
@@ -318,7 +318,7 @@ public class JobTests
 		Until(host, () => Engine.CurrentScene == "Menus" && Game.Shows(host, "RIVERSIDE"));
 	}
 
-	// Job 9: the presentation (story and survival), PLAY on to the level's dialog
+	// The presentation (story and survival), PLAY on to the level's dialog
 	[Fact]
 	public void ThePresentationNamesTheLevelThenItsDialog()
 	{
@@ -342,7 +342,7 @@ public class JobTests
 		Says(host, "SURVIVAL");
 	}
 
-	// Job 10: the tutorial level teaches turning and throwing, then the survivor's tutorial
+	// The tutorial level teaches turning and throwing, then the survivor's tutorial
 	[Fact]
 	public void TheTutorialTeachesTurningAndThrowing()
 	{
@@ -355,7 +355,7 @@ public class JobTests
 		Assert.Equal(1, PlayerPrefs.GetInt("tutorialSurvivor", -1));
 	}
 
-	// Job 11: turning, facing the wave, a bomb picked in the slots, thrown and exploded: the wave's six zombies die, 100$ each
+	// Turning, facing the wave, a bomb picked in the slots, thrown and exploded: the wave's six zombies die, 100$ each
 	[Fact]
 	public void ABombThrownAtTheWaveKillsItsZombies()
 	{
@@ -375,7 +375,7 @@ public class JobTests
 		Assert.True(Game.Shows(host, Global.Money + "$"));
 	}
 
-	// Job 12: pause by the button and Escape, RESUME, the in-game sound, EXIT to the menu
+	// Pause by the button and Escape, RESUME, the in-game sound, EXIT to the menu
 	[Fact]
 	public void PauseResumesAndExits()
 	{
@@ -399,7 +399,7 @@ public class JobTests
 		Until(host, () => Engine.CurrentScene == "Menus" && OnMain(host));
 	}
 
-	// Job 13: the tutorial level won: the win panel and end dialog, NEXT saves and goes to the next level's map
+	// The tutorial level won: the win panel and end dialog, NEXT saves and goes to the next level's map
 	[Fact]
 	public void WinningGoesToTheNextLevelsMap()
 	{
@@ -413,7 +413,7 @@ public class JobTests
 		Assert.Equal(1, PlayerPrefs.GetInt("level", 0));
 	}
 
-	// Job 14: survival lost: the lose panel, the score submitted by name, RANKING shows it in the table
+	// Survival lost: the lose panel, the score submitted by name, RANKING shows it in the table
 	[Fact]
 	public void LosingInSurvivalSubmitsTheScore()
 	{
@@ -433,7 +433,7 @@ public class JobTests
 		});
 	}
 
-	// Job 15: survival: 5000$, nuclear balls clear its first level: "LEVEL 2" and the next begins.
+	// Survival: 5000$, nuclear balls clear its first level: "LEVEL 2" and the next begins.
 	// Waves may come from two sides at once and win now and then: that run is lost, and the level is played again
 	[Fact]
 	public void SurvivalMovesOnWhenALevelIsCleared()
@@ -474,7 +474,7 @@ public class JobTests
 		return cleared;
 	}
 
-	// Job 16: progress kept: the tutorial level won and left, the next run continues at the next level's shop;
+	// Progress kept: the tutorial level won and left, the next run continues at the next level's shop;
 	// a ball unlocked and bought there is kept for the run after
 	[Fact]
 	public void ProgressIsKeptForTheNextRun()
