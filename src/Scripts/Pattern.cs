@@ -214,8 +214,8 @@ public class Pattern : StateManager
     {
         Vector3 _prevPos = m_leader.transform.position;
         Vector3 _playerLocal = m_leader.transform.InverseTransformPoint(WorldEngine.Instance.MyGameBoard.MyPlayer.Character.transform.position);
-        float _angle = Mathf.Atan2(_playerLocal.x, _playerLocal.z) * 57.29578f;
-        Vector2 _normal = Global.AngleToNormal((_angle+90.0f) * 0.017453292f);
+        float _angle = Mathf.Atan2(_playerLocal.x, _playerLocal.z) * Mathf.Rad2Deg;
+        Vector2 _normal = Global.AngleToNormal((_angle+90.0f) * Mathf.Deg2Rad);
 
         Vector3 _posCentral = m_leader.transform.position;
 
@@ -277,7 +277,7 @@ public class Pattern : StateManager
                         switch (m_stateMovement)
                         {
                             case 0:
-                                Vector2 _normalZig = Global.AngleToNormal((_angle+30.0f) * 0.017453292f);
+                                Vector2 _normalZig = Global.AngleToNormal((_angle+30.0f) * Mathf.Deg2Rad);
                                 Vector3 _aux = new Vector3(_normalZig.x, 0.0f, _normalZig.y);
                                 Global.Translate(m_leader.transform, _aux * _speed * Time.deltaTime);
                                 m_distanceDoneMovement += Global.DistanceAbsoluteXZ(_prevPos, m_leader.transform.position);
@@ -288,7 +288,7 @@ public class Pattern : StateManager
                                 }
                                 break;
                             case 1:
-                                Vector2 _normalZag = Global.AngleToNormal((_angle - 30.0f) * 0.017453292f);
+                                Vector2 _normalZag = Global.AngleToNormal((_angle - 30.0f) * Mathf.Deg2Rad);
                                 Vector3 _aux2 = new Vector3(_normalZag.x, 0.0f, _normalZag.y);
                                 Global.Translate(m_leader.transform, _aux2 * _speed * Time.deltaTime);
                                 m_distanceDoneMovement += Global.DistanceAbsoluteXZ(_prevPos, m_leader.transform.position);

@@ -419,7 +419,7 @@ public class Enemy : Actor, IUnit
 				ResetPosition();
 				Character.rigidbody.useGravity = false;
 				Character.collider.isTrigger = true;
-				Yaw = Mathf.Atan2((m_target.transform.position.z - Character.transform.position.z), (m_target.transform.position.x - Character.transform.position.x))*57.29578f;
+				Yaw = Mathf.Atan2((m_target.transform.position.z - Character.transform.position.z), (m_target.transform.position.x - Character.transform.position.x))*Mathf.Rad2Deg;
 			}
 			
 			if(Character.rigidbody.velocity.magnitude != 0 || Character.rigidbody.angularVelocity.magnitude != 0)

@@ -176,9 +176,9 @@ public class Player : Actor, IUnit{
 				 
 				 angle+=4.712389f;
 				
-				Global.RotateEuler(m_arrow.transform, 0, angle*57.295781f, 0);
+				Global.RotateEuler(m_arrow.transform, 0, angle*Mathf.Rad2Deg, 0);
 				
-				Global.RotateEuler(m_miniArrow.transform, 0, angle*57.295781f, 0);
+				Global.RotateEuler(m_miniArrow.transform, 0, angle*Mathf.Rad2Deg, 0);
 			}else{
 				m_arrow.SetActive(false);
 				m_miniArrow.SetActive(false);
